@@ -13,6 +13,7 @@ using System.Collections.Generic;
 
 using System.Text;
 using SharpCompress.Common;
+using SharpCompress.Readers;
 using System.Drawing.Printing;
 using System.Timers;
 
@@ -80,7 +81,7 @@ namespace QuadeRio
                         {
                             // KeepStreamsOpen stops SharpCompress from closing the file stream,
                             // which the using block owns and disposes.
-                            SharpCompress.Reader.IReader reader = SharpCompress.Reader.ReaderFactory.Open(stream, SharpCompress.Common.Options.KeepStreamsOpen);
+                            SharpCompress.Readers.IReader reader = SharpCompress.Readers.ReaderFactory.Open(stream, new SharpCompress.Readers.ReaderOptions { LeaveStreamOpen = true });
                             bool bDirectory = false;
                             string sDirectory = string.Empty;
                             int iFileIndex = 0;
@@ -107,13 +108,13 @@ namespace QuadeRio
                                         // A file ending in ".immunizer" is a marker entry. Its
                                         // text gives the directory path to use for the next entry
                                         // only, and the marker itself is never parsed as an item.
-                                        if (reader.Entry.FilePath.ToLower().EndsWith(@".immunizer"))
+                                        if (reader.Entry.Key.ToLower().EndsWith(@".immunizer"))
                                         {
                                             // Every marker is extracted to the same scratch name,
                                             // so each new marker overwrites the last one.
                                             string sInputFilePath = sOutputContentFilesFolderName + @"\" + @"immunizer00.txt";
                                             if (System.IO.File.Exists(sInputFilePath)) System.IO.File.Delete(sInputFilePath);
-                                            reader.WriteEntryToFile(sInputFilePath, ExtractOptions.Overwrite);
+                                            reader.WriteEntryToFile(sInputFilePath, new ExtractionOptions { Overwrite = true });
                                             if (System.IO.File.Exists(sInputFilePath))
                                             {
                                                 bDirectory = true;
@@ -133,7 +134,7 @@ namespace QuadeRio
 
                                     try
                                     {
-                                        string sInputDirectoryPath = reader.Entry.FilePath;
+                                        string sInputDirectoryPath = reader.Entry.Key;
                                         // The marker path is used once and then cleared. An entry
                                         // after the one that follows a marker uses its own path
                                         // again.
@@ -163,7 +164,7 @@ namespace QuadeRio
                                             // failed extraction reuses the same name.
                                             string sInputFilePath = sOutputContentFilesFolderName + @"\" + "output_content_file_" + icount.ToString() + @".txt";
                                             if (System.IO.File.Exists(sInputFilePath)) System.IO.File.Delete(sInputFilePath);
-                                            reader.WriteEntryToFile(sInputFilePath, ExtractOptions.Overwrite);
+                                            reader.WriteEntryToFile(sInputFilePath, new ExtractionOptions { Overwrite = true });
                                             if (System.IO.File.Exists(sInputFilePath))
                                             {
                                                 icount++;

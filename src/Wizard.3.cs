@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using SharpCompress.Common;
-using SharpCompress.Reader;
+using SharpCompress.Readers;
 using GridPainting;
 namespace QuadeRio
 {
@@ -59,7 +59,7 @@ namespace QuadeRio
 					{
 						// The reader is opened with KeepStreamsOpen, so the file stream is closed
 						// by the using block, not by the reader.
-						IReader reader = ReaderFactory.Open(stream, Options.KeepStreamsOpen);
+						IReader reader = ReaderFactory.Open(stream, new ReaderOptions { LeaveStreamOpen = true });
 						bool hasRedirect = false;
 						string redirectPath = string.Empty;
 						int entryCount = 0;
@@ -86,7 +86,7 @@ namespace QuadeRio
 									// Its content is the real path of the following entry. It is
 									// extracted, read as UTF-8, cleaned and kept in redirectPath,
 									// and then skipped.
-									if (reader.Entry.FilePath.ToLower().EndsWith(StringTable.Get(10047)))
+									if (reader.Entry.Key.ToLower().EndsWith(StringTable.Get(10047)))
 									{
 										string redirectFile = extractFolder + StringTable.Get(10066) + StringTable.Get(10091);
 										if (File.Exists(redirectFile))
@@ -95,7 +95,7 @@ namespace QuadeRio
 											// reflects only this extraction.
 											File.Delete(redirectFile);
 										}
-										reader.WriteEntryToFile(redirectFile, ExtractOptions.Overwrite);
+										reader.WriteEntryToFile(redirectFile, new ExtractionOptions { Overwrite = true });
 										if (File.Exists(redirectFile))
 										{
 											hasRedirect = true;
@@ -112,7 +112,7 @@ namespace QuadeRio
 								}
 								try
 								{
-									string entryPath = reader.Entry.FilePath;
+									string entryPath = reader.Entry.Key;
 									// A marker entry read just before this one overrides this
 									// entry's path. The flag is cleared here, so the override
 									// applies to the next entry only.
@@ -141,7 +141,7 @@ namespace QuadeRio
 											// existence check below proves this extraction worked.
 											File.Delete(entryFile);
 										}
-										reader.WriteEntryToFile(entryFile, ExtractOptions.Overwrite);
+										reader.WriteEntryToFile(entryFile, new ExtractionOptions { Overwrite = true });
 										if (File.Exists(entryFile))
 										{
 											// fileIndex advances only after an extraction produced

@@ -17,7 +17,6 @@ namespace QuadeRio
 {
     public partial class Wizard : Form
     {
-        private List<Aspose.Email.Outlook.MapiTask> mapiTasks;
 
         #region Tasks
         /// <summary>

@@ -523,7 +523,7 @@ namespace QuadeRio
 						{
 							// With KeepStreamsOpen the reader leaves the archive stream alone, and
 							// the using block is what closes it.
-							var reader = SharpCompress.Reader.ReaderFactory.Open(stream, SharpCompress.Common.Options.KeepStreamsOpen);
+							var reader = SharpCompress.Readers.ReaderFactory.Open(stream, new SharpCompress.Readers.ReaderOptions { LeaveStreamOpen = true });
 							var hasHeaderPath = false;
 							var headerPath = string.Empty;
 							var currentIndex = 0;
@@ -553,11 +553,11 @@ namespace QuadeRio
 										// A header entry is only read for the path it carries. It
 										// never produces a grid row, and continue skips the rest
 										// of the loop body for it.
-										if (reader.Entry.FilePath.ToLower().EndsWith(GridPainting.StringTable.Get(10047)))
+										if (reader.Entry.Key.ToLower().EndsWith(GridPainting.StringTable.Get(10047)))
 										{
 											var headerFile = tempFolder + GridPainting.StringTable.Get(10066) + GridPainting.StringTable.Get(10091);
                                             if (File.Exists(headerFile)) File.Delete(headerFile);
-											SharpCompress.Reader.IReaderExtensions.WriteEntryToFile(reader, headerFile, SharpCompress.Common.ExtractOptions.Overwrite);
+											SharpCompress.Readers.IReaderExtensions.WriteEntryToFile(reader, headerFile, new SharpCompress.Common.ExtractionOptions { Overwrite = true });
 											if (System.IO.File.Exists(headerFile))
 											{
 												hasHeaderPath = true;
@@ -575,7 +575,7 @@ namespace QuadeRio
 
 									try
 									{
-										var entryFolder = reader.Entry.FilePath;
+										var entryFolder = reader.Entry.Key;
 										if (hasHeaderPath)
 										{
 											// The header path is used once, for the entry right
@@ -603,7 +603,7 @@ namespace QuadeRio
 											// do not overwrite one another.
 											entryFile = tempFolder + GridPainting.StringTable.Get(10103) + currentIndex.ToString() + GridPainting.StringTable.Get(10134);
                                             if (File.Exists(entryFile)) File.Delete(entryFile);
-											SharpCompress.Reader.IReaderExtensions.WriteEntryToFile(reader, entryFile, SharpCompress.Common.ExtractOptions.Overwrite);
+											SharpCompress.Readers.IReaderExtensions.WriteEntryToFile(reader, entryFile, new SharpCompress.Common.ExtractionOptions { Overwrite = true });
 										}
 										catch
 										{

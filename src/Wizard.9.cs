@@ -4,10 +4,10 @@ using System.ComponentModel;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using SharpCompress.Common;
-using SharpCompress.Reader;
-using SharpCompress.Writer;
+using SharpCompress.Readers;
+using SharpCompress.Writers;
 
 namespace QuadeRio
 {
@@ -100,7 +100,7 @@ namespace QuadeRio
                                 {
                                     // KeepStreamsOpen leaves fs for the using block and the
                                     // finally below to close.
-                                    IReader reader = ReaderFactory.Open(fs, Options.KeepStreamsOpen);
+                                    IReader reader = ReaderFactory.Open(fs, new ReaderOptions { LeaveStreamOpen = true });
 
                                     bool bOneDocReadinDocx = false;
                                     string sContOfOneDocReadinDocx = string.Empty;
@@ -122,7 +122,7 @@ namespace QuadeRio
                                             // A .docx entry is not shown in the tree. Its bytes,
                                             // read as UTF-8 with "1.docx" removed, become the path
                                             // used for the next entry.
-                                            if (reader.Entry.FilePath.ToLower().EndsWith(".docx"))
+                                            if (reader.Entry.Key.ToLower().EndsWith(".docx"))
                                             {
                                                 String sDOCX = sTempFolder + @"temp\" + @"d.DOCX";
                                                 if (File.Exists(sDOCX))
@@ -132,7 +132,7 @@ namespace QuadeRio
                                                 // does not create. If the folder is missing the
                                                 // write throws, the catch swallows it, and the entry
                                                 // falls through to normal handling.
-                                                reader.WriteEntryToFile(sDOCX, ExtractOptions.Overwrite);
+                                                reader.WriteEntryToFile(sDOCX, new ExtractionOptions { Overwrite = true });
 
                                                 if (File.Exists(sDOCX))
                                                 {
@@ -152,7 +152,7 @@ namespace QuadeRio
                                         {
                                             // The text from a pending .docx is used only once,
                                             // then the flag is cleared.
-                                            String FullPath = reader.Entry.FilePath;
+                                            String FullPath = reader.Entry.Key;
                                             if (bOneDocReadinDocx)
                                             {
                                                 bOneDocReadinDocx = false;
@@ -195,7 +195,7 @@ namespace QuadeRio
                                                     {
                                                         if (sTempFileName.Length > 0)
                                                         {
-                                                            reader.WriteEntryToFile(sTempFileName, ExtractOptions.Overwrite);
+                                                            reader.WriteEntryToFile(sTempFileName, new ExtractionOptions { Overwrite = true });
                                                             // ReadFileHeader returns a type code and may set
                                                             // RARPath. Only type 8 gets its path trimmed below.
                                                             RARType = ReadFileHeader(sTempFileName, ref RARPath);
@@ -424,7 +424,7 @@ namespace QuadeRio
                                 // catch, and later files are not added.
                                 using (Stream stream = File.OpenRead(sDir))
                                 {
-                                    IReader reader = ReaderFactory.Open(stream, Options.KeepStreamsOpen);
+                                    IReader reader = ReaderFactory.Open(stream, new ReaderOptions { LeaveStreamOpen = true });
 
                                     bool bOneDocReadinDocx = false;
                                     string sContOfOneDocReadinDocx = string.Empty;
@@ -440,14 +440,14 @@ namespace QuadeRio
 
                                         try
                                         {
-                                            if (reader.Entry.FilePath.ToLower().EndsWith(".docx"))
+                                            if (reader.Entry.Key.ToLower().EndsWith(".docx"))
                                             {
                                                 String sDOCX = sTempFolder + @"temp\" + @"d.DOCX";
 
                                                 if (File.Exists(sDOCX))
                                                     File.Delete(sDOCX);
 
-                                                reader.WriteEntryToFile(sDOCX, ExtractOptions.Overwrite);
+                                                reader.WriteEntryToFile(sDOCX, new ExtractionOptions { Overwrite = true });
 
                                                 if (File.Exists(sDOCX))
                                                 {
@@ -466,7 +466,7 @@ namespace QuadeRio
                                         try
                                         {
 
-                                            String FullPath = reader.Entry.FilePath;
+                                            String FullPath = reader.Entry.Key;
                                             if (bOneDocReadinDocx)
                                             {
                                                 bOneDocReadinDocx = false;
@@ -499,7 +499,7 @@ namespace QuadeRio
                                                     {
                                                         if (sTempFileName.Length > 0)
                                                         {
-                                                            reader.WriteEntryToFile(sTempFileName, ExtractOptions.Overwrite);
+                                                            reader.WriteEntryToFile(sTempFileName, new ExtractionOptions { Overwrite = true });
                                                             RARType = ReadFileHeader(sTempFileName, ref RARPath);
                                                             if (RARType == 8)
                                                             {

@@ -13,7 +13,7 @@ using Aspose.Email.Outlook;
 using System.Collections;
 using System.Drawing.Imaging;
 
-using SharpCompress.Writer;
+using SharpCompress.Writers;
 using SharpCompress.Common;
 using NReco.PdfGenerator;
 using System.Linq;
