@@ -81,7 +81,7 @@ namespace QuadeRio
 
                         String filter = string.Empty;
                         // The node text is just the file name, e.g. C:\a\b.rar gives b.rar.
-                        int nLastIndexOfBackSlash = sDir2.ToString().LastIndexOf('\\');
+                        int nLastIndexOfBackSlash = sDir2.ToString().LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
                         if (nLastIndexOfBackSlash != -1)
                             filter = sDir2.ToString().Substring(nLastIndexOfBackSlash + 1);
 
@@ -270,7 +270,7 @@ namespace QuadeRio
                     sDir2 = d;
                     
                     String filter = String.Empty;
-                    int LastIndexOfBackSlash = sDir2.ToString().LastIndexOf('\\');
+                    int LastIndexOfBackSlash = sDir2.ToString().LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
                     if (LastIndexOfBackSlash != -1)
                         filter = sDir2.ToString().Substring(LastIndexOfBackSlash + 1);
 
@@ -384,7 +384,7 @@ namespace QuadeRio
                     if (files.Length > 0)
                     {
                         string filter = String.Empty;
-                        int nLastIndexOfBackSlash = files[0].ToString().LastIndexOf('\\');
+                        int nLastIndexOfBackSlash = files[0].ToString().LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
                         if (nLastIndexOfBackSlash != -1)
                         {
                             string f = files[0].ToString().Substring(0, nLastIndexOfBackSlash + 1);
@@ -399,7 +399,7 @@ namespace QuadeRio
                                 sDir = files[h];
 
                                 string filter1 = String.Empty;
-                                int nLastIndexOfBackSlash1 = sDir.ToString().LastIndexOf('\\');
+                                int nLastIndexOfBackSlash1 = sDir.ToString().LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
 
                                 if (nLastIndexOfBackSlash1 != -1)
                                     filter1 = sDir.ToString().Substring(nLastIndexOfBackSlash1 + 1);

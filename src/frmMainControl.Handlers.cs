@@ -71,9 +71,9 @@ namespace QuadeRio
                             int itemType = LoadTasksFromFile(itemFile, ref subject, ref startDate, ref endDate);
                             if (itemType == 8)
                                 continue;
-                            index++;
                             if (itemType == 0x0F)
                             {
+                                index++;
                                 MapiTask task = mapiTasks[mapiTasks.Count - 1];
                                 if (mode == 0)
                                     pstFolder.AddMapiMessageItem(task);
@@ -82,6 +82,7 @@ namespace QuadeRio
                                 continue;
                             }
                             MailMessage message = MailMessage.Load(itemFile);
+                            index++;
                             MapiMessage mapiMessage = MapiMessage.FromMailMessage(message, MapiConversionOptions.UnicodeFormat);
                             if (mode == 0)
                                 pstFolder.AddMessage(mapiMessage);
