@@ -17,7 +17,7 @@ namespace QuadeRio
 
         #endregion
 
-        int gridViewHeight;
+        int gridTop;
         bool gridMaximized;
 
         #region Tree
@@ -166,15 +166,21 @@ namespace QuadeRio
             CancelRequested = true;
         }
 
+        /// <summary>
+        /// Keeps the grid's distance from the top of the pane, the strip that the top panel covers.
+        /// </summary>
         private void SaveLayoutSizes(object sender, EventArgs e)
         {
-            gridViewHeight = contentGrid.Height;
+            gridTop = contentGrid.Top;
         }
 
+        /// <summary>
+        /// The grid keeps its top edge below the top panel when the pane changes height.
+        /// </summary>
         private void Wizard_Resize(object sender, EventArgs e)
         {
-            if (gridMaximized)
-                contentGrid.Height = splitContainer.Panel2.Height;
+            if (gridTop > 0)
+                contentGrid.Height = splitContainer.Panel2.Height - gridTop - (gridMaximized ? 0 : sidePanel.Height);
         }
 
         #endregion
@@ -245,13 +251,13 @@ namespace QuadeRio
         }
 
         /// <summary>
-        /// Grows the grid over the whole right pane, and back to the height it had on load.
+        /// Grows the grid over the preview panel below it, and back.
         /// </summary>
         private void btnMaxRow_Click(object sender, EventArgs e)
         {
             gridMaximized = !gridMaximized;
             sidePanel.Visible = !gridMaximized;
-            contentGrid.Height = gridMaximized ? splitContainer.Panel2.Height : gridViewHeight;
+            Wizard_Resize(sender, e);
         }
 
         #endregion

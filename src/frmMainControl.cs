@@ -155,6 +155,8 @@ namespace QuadeRio
             bool blResult = ResetControls();
 
             SetLanguageForControls();
+            // Mono stacks the footer picture over the start button; the button goes back on top.
+            aboutButton.BringToFront();
         }
 
         private bool ResetControls()

@@ -251,18 +251,20 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
-        public void Max_GrowsTheGridOverThePaneAndBack()
+        public void Max_GrowsTheGridOverThePreviewAndBack()
         {
             DataGridView grid = Grid;
-            int height = grid.Height;
+            int top = grid.Top, height = grid.Height;
             SplitContainer split = Private.Get<SplitContainer>(wizard, "splitContainer");
 
             Private.Call(wizard, "btnMaxRow_Click", null, EventArgs.Empty);
-            Assert.Equal(split.Panel2.Height, grid.Height);
+            Application.DoEvents();
+            Assert.Equal(new[] { top, split.Panel2.Height }, new[] { grid.Top, grid.Bottom });
             Assert.False(Private.Get<Panel>(wizard, "sidePanel").Visible);
 
             Private.Call(wizard, "btnMaxRow_Click", null, EventArgs.Empty);
-            Assert.Equal(height, grid.Height);
+            Application.DoEvents();
+            Assert.Equal(new[] { top, height }, new[] { grid.Top, grid.Height });
             Assert.True(Private.Get<Panel>(wizard, "sidePanel").Visible);
         }
 
