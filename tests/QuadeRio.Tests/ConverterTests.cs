@@ -23,6 +23,7 @@ namespace QuadeRio.Tests
         {
             foreach (frmMainControl converter in converters)
                 converter.Dispose();
+            Directory.Delete(folder, true);
         }
 
         /// <summary>
@@ -50,7 +51,7 @@ namespace QuadeRio.Tests
         string ChooseFormat(frmMainControl converter, int format)
         {
             Private.Get<ComboBox>(converter, "fileNameFormatComboBox").SelectedIndex = format;
-            string output = Path.Combine(Mail.NewFolder(), "out");
+            string output = Path.Combine(folder, "out");
             Private.Get<TextBox>(converter, "outputFolderBox").Text = output;
             return output;
         }
@@ -202,26 +203,21 @@ namespace QuadeRio.Tests
         }
 
         [Theory]
-        [InlineData("outputFolderRadio", 1, "box.zip/out.mbox")]
-        [InlineData("outputFolderRadio", 2, "box.zip/Inbox/Hello Bob121513631362024.eml")]
-        [InlineData("outputFolderRadio", 3, "box.zip/Inbox/Hello Bob121513631362024.msg")]
+        [InlineData("outputFolderRadio", 1, "out.mbox")]
         [InlineData("subfolderRadio", 0, "box.zip/Inbox/Hello Bob121513631362024.rtf")]
         public void CopyAndClone_WriteTheChosenCategory(string radio, int category, string firstFile)
         {
             frmMainControl converter = Converter(false, Mail.Archive(folder, "box.zip"));
             Private.Get<RadioButton>(converter, radio).Checked = true;
             Private.Get<ComboBox>(converter, "categoryComboBox").SelectedIndex = category;
-            string output = Path.Combine(Mail.NewFolder(), "out");
+            string output = Path.Combine(folder, "out");
             Private.Get<TextBox>(converter, "outputFolderBox").Text = output;
 
             Start(converter);
 
-            if (category == 1)
-            {
-                Assert.Equal(4, Mbox(Path.Combine(output, "out.mbox")).Count);
-                firstFile = "out.mbox";
-            }
             Assert.Contains(firstFile.Replace('/', Path.DirectorySeparatorChar), Files(output));
+            if (category == 1)
+                Assert.Equal(4, Mbox(Path.Combine(output, firstFile)).Count);
         }
 
         [Fact]

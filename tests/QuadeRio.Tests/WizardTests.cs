@@ -26,6 +26,7 @@ namespace QuadeRio.Tests
         public void Dispose()
         {
             wizard.Dispose();
+            Directory.Delete(folder, true);
         }
 
         /// <summary>
@@ -240,7 +241,7 @@ namespace QuadeRio.Tests
         {
             OpenArchives(Mail.Archive(folder, "box.zip"));
             Select(Root.Nodes[0].Nodes[0]);
-            string target = Mail.NewFolder();
+            string target = Directory.CreateDirectory(Path.Combine(folder, "copies")).FullName;
             Private.Get<FolderBrowserDialog>(wizard, "exportFolderDialog").SelectedPath = target;
             Grid.CurrentCell = Grid.Rows[1].Cells[2];
 
