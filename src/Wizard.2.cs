@@ -79,7 +79,7 @@ namespace QuadeRio
                         // an entry happens inside the loop body.
                         using (Stream stream = File.OpenRead(archivePath))
                         {
-                            // KeepStreamsOpen stops SharpCompress from closing the file stream,
+                            // LeaveStreamOpen stops SharpCompress from closing the file stream,
                             // which the using block owns and disposes.
                             SharpCompress.Readers.IReader reader = SharpCompress.Readers.ReaderFactory.Open(stream, new SharpCompress.Readers.ReaderOptions { LeaveStreamOpen = true });
                             bool bDirectory = false;

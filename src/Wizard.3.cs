@@ -57,7 +57,7 @@ namespace QuadeRio
 					}
 					using (Stream stream = File.OpenRead(archivePath))
 					{
-						// The reader is opened with KeepStreamsOpen, so the file stream is closed
+						// The reader is opened with LeaveStreamOpen, so the file stream is closed
 						// by the using block, not by the reader.
 						IReader reader = ReaderFactory.Open(stream, new ReaderOptions { LeaveStreamOpen = true });
 						bool hasRedirect = false;

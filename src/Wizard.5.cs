@@ -521,7 +521,7 @@ namespace QuadeRio
 
 						using (var stream = System.IO.File.OpenRead(this.archivePath))
 						{
-							// With KeepStreamsOpen the reader leaves the archive stream alone, and
+							// With LeaveStreamOpen the reader leaves the archive stream alone, and
 							// the using block is what closes it.
 							var reader = SharpCompress.Readers.ReaderFactory.Open(stream, new SharpCompress.Readers.ReaderOptions { LeaveStreamOpen = true });
 							var hasHeaderPath = false;

@@ -98,7 +98,7 @@ namespace QuadeRio
                             {
                                 try
                                 {
-                                    // KeepStreamsOpen leaves fs for the using block and the
+                                    // LeaveStreamOpen leaves fs for the using block and the
                                     // finally below to close.
                                     IReader reader = ReaderFactory.Open(fs, new ReaderOptions { LeaveStreamOpen = true });
 
