@@ -26,21 +26,17 @@ namespace Aspose.Email.Outlook
     {
         readonly MimeMessage mime;
 
-        MapiMessage(MimeMessage mime)
+        MapiMessage(MailMessage message)
         {
-            this.mime = mime;
+            mime = message.Mime;
             Attachments = new List<MapiAttachment>();
-            foreach (MimeEntity entity in mime.Attachments)
-            {
-                MimePart part = entity as MimePart;
-                if (part != null)
-                    Attachments.Add(new MapiAttachment { LongFileName = part.FileName });
-            }
+            foreach (Attachment attachment in message.Attachments)
+                Attachments.Add(new MapiAttachment { LongFileName = attachment.Name });
         }
 
         public static MapiMessage FromMailMessage(MailMessage message, MapiConversionOptions options)
         {
-            return new MapiMessage(message.Mime);
+            return new MapiMessage(message);
         }
 
         public string Subject
