@@ -29,8 +29,9 @@ namespace QuadeRio
             string prefix = folderPath.Length == 0 ? string.Empty : folderPath + "/";
             string itemFile = Path.Combine(Path.GetTempPath(), "QuadeRio.item");
             string extension = OutputExtension(mode);
-            if (mode != 0 && detailCheckBox.Checked && GetOutputExtension(srcFile).Length > 0)
-                extension = GetOutputExtension(srcFile);
+            string sourceExtension = GetOutputExtension(srcFile);
+            if (mode != 0 && detailCheckBox.Checked && sourceExtension.Length > 0)
+                extension = sourceExtension;
             // The folder's mbox file sits beside the folder's output folder; the "one MBOX file"
             // choice of the Copy view puts every message into one file in the output folder.
             string mboxFile = destPath + ".mbox";
