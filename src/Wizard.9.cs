@@ -347,6 +347,7 @@ namespace QuadeRio
                     object oSender = treeViewLeftMenu.Invoke(new Add(Add1), new object[] { null, RootPath, 0, 0 });
                     TreeNode tr = LastTreeNode;
                     ScanFolder(folderBrowseDialog.SelectedPath, tr);
+                    archivePath = folderBrowseDialog.SelectedPath;
                     OnTreeFilled();
                 }
                 else
