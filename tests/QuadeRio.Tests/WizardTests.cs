@@ -129,6 +129,10 @@ namespace QuadeRio.Tests
             Assert.Equal(new[] { "sub" }, Texts(Root.Nodes));
             Assert.Equal(new[] { "box.rar" }, Texts(Root.Nodes[0].Nodes));
             Assert.Equal(new[] { "Inbox", "Sent" }, Texts(Root.Nodes[0].Nodes[0].Nodes));
+
+            Select(Root.Nodes[0].Nodes[0].Nodes[0]);
+
+            Assert.Equal(new[] { "Hello Bob", "Second mail" }, Subjects());
         }
 
         [Fact]
@@ -207,7 +211,11 @@ namespace QuadeRio.Tests
             Assert.Same(wizard, converter.WizardForm);
             Assert.True(converter.blDemo);
             Assert.False(converter.blProfessionalEd);
-            Assert.EndsWith("zMigrator", converter.Text);
+            using (frmMainControl created = new frmMainControl())
+            {
+                Assert.Equal(created.Text, converter.strApplicationTitle);
+                Assert.Equal(created.Text, converter.strMessageBoxCaption);
+            }
         }
 
         [Fact]
