@@ -129,10 +129,10 @@ namespace QuadeRio {
         }
 
         /// <summary>
-        /// Passes the bare number to the shell, so what opens depends on system file associations.
+        /// The tel: scheme hands the number to the default dialer.
         /// </summary>
         private void phoneLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
-            Process process = Process.Start("+7 000 0000000");
+            Process process = Process.Start("tel:+70000000000");
         }
 
         /// <summary>

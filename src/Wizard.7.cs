@@ -126,8 +126,8 @@ namespace QuadeRio
 
             if (folderInfo.HasSubFolders)
             {
-                // currentFolderName is saved before recursing so AddNode receives the parent's
-                // name; a leaf resets it to empty, so a later sibling sees an empty parent name.
+                // currentFolderName is set before recursing so AddNode receives the parent's
+                // name, and restored afterwards, so a later sibling sees its own parent's name.
                 this.currentFolderName = folderInfo.DisplayName;
                 // This one folder name is cleared, so its children get an empty parent name.
                 if (this.currentFolderName == "WelviTecProjects150") this.currentFolderName = string.Empty;
@@ -135,10 +135,11 @@ namespace QuadeRio
                 {
                     MakeTreeViewMenu(folder, pst, node[nodepos].Nodes, nodepos);
                 }
+                this.currentFolderName = currentfoldername;
             }
             else
             {
-                this.currentFolderName = string.Empty;
+                this.currentFolderName = currentfoldername;
             }
 
         }
@@ -197,7 +198,7 @@ namespace QuadeRio
                     path = path.Replace(archivePath, string.Empty);
                     // Strips the leading separator left after removing the archive prefix, then
                     // uses forward slashes for the in-store path.
-                    if (path.Substring(0, 1) == "\\") path = path.Remove(0, 1);
+                    if (path.StartsWith("\\")) path = path.Remove(0, 1);
                     path = path.Replace("\\", "/");
 
                     inputPath = path;
@@ -213,12 +214,15 @@ namespace QuadeRio
                         contentGrid.Rows.RemoveAt(0);
                     }
 
-                    // The view is picked by file extension or by the node's image index; index 3
-                    // and contact extensions get the contact columns.
+                    // The view is picked by file extension or by the node's image index; index 2
+                    // gets the calendar columns that ImportInput fills for it, index 3 and contact
+                    // extensions get the contact columns, and .eml folders the message columns.
                     if (inputPath.ToLower().EndsWith(".msg") || selectedImageIndex == 18)
                         ShowCalendar();
                     else if (inputPath.ToLower().EndsWith(".eml") || selectedImageIndex == 2)
-                        ShowCalendar();
+                    {
+                        if (selectedImageIndex == 2) ShowCalendar(); else ShowInboxData();
+                    }
                     else if (inputPath.ToLower().EndsWith(".vcf") || inputPath.ToLower().EndsWith(".vcard") || inputPath.ToLower().EndsWith(".sedectxbx")|| selectedImageIndex == 3)
                         MakeContactDatatable();
                     else
@@ -234,7 +238,10 @@ namespace QuadeRio
 
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
 
         }
 

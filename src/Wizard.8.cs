@@ -71,8 +71,9 @@ namespace QuadeRio
                             count++;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        MessageBox.Show(ex.Message);
                     }
 
                 }
@@ -405,7 +406,10 @@ namespace QuadeRio
                 }
                 catch { }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
     }
 }

@@ -128,10 +128,10 @@ namespace QuadeRio
                                                 if (File.Exists(sDOCX))
                                                     File.Delete(sDOCX);
 
-                                                // This writes into a temp subfolder that FillTree
-                                                // does not create. If the folder is missing the
-                                                // write throws, the catch swallows it, and the entry
-                                                // falls through to normal handling.
+                                                // This writes into the temp subfolder that FillTree
+                                                // creates. If the write still fails, the catch
+                                                // swallows it, and the entry falls through to normal
+                                                // handling.
                                                 reader.WriteEntryToFile(sDOCX, new ExtractionOptions { Overwrite = true });
 
                                                 if (File.Exists(sDOCX))
@@ -267,6 +267,10 @@ namespace QuadeRio
                 // level of recursion.
                 foreach (String d in Directory.GetDirectories(sDir, "*.*", SearchOption.TopDirectoryOnly))
                 {
+                    if (CancelRequested)
+                    {
+                        break;
+                    }
                     sDir2 = d;
                     
                     String filter = String.Empty;
@@ -274,7 +278,16 @@ namespace QuadeRio
                     if (LastIndexOfBackSlash != -1)
                         filter = sDir2.ToString().Substring(LastIndexOfBackSlash + 1);
 
-                    string[] sFilesNested = Directory.GetFiles(sDir2, "*.*", SearchOption.AllDirectories);
+                    // A subfolder that cannot be searched is skipped; its siblings are still scanned.
+                    string[] sFilesNested;
+                    try
+                    {
+                        sFilesNested = Directory.GetFiles(sDir2, "*.*", SearchOption.AllDirectories);
+                    }
+                    catch
+                    {
+                        continue;
+                    }
                     if (sFilesNested.Length > 0)
                     {
                         bool bFoundAllRar = false;
@@ -330,6 +343,7 @@ namespace QuadeRio
                    Directory.Delete(sTempFolder, true);
                    DirectoryInfo objDirInfo = Directory.CreateDirectory(sTempFolder);
                }
+               Directory.CreateDirectory(sTempFolder + @"temp\");
             }
             catch
             {
@@ -420,125 +434,130 @@ namespace QuadeRio
 
                                 TreeNode tnParent1 = LastTreeNode;
 
-                                // This stream has no try/catch of its own here, so a file that
-                                // fails to open or read ends the whole loop through the outer
-                                // catch, and later files are not added.
-                                using (Stream stream = File.OpenRead(sDir))
+                                // Each file is read in its own try, so a file that fails to open or
+                                // read adds no folders, and the later files are still added.
+                                try
                                 {
-                                    IReader reader = ReaderFactory.Open(stream, new ReaderOptions { LeaveStreamOpen = true });
-
-                                    bool bOneDocReadinDocx = false;
-                                    string sContOfOneDocReadinDocx = string.Empty;
-                                    int iThreadTimeOutCounter = 0;
-                                    while (reader.MoveToNextEntry())
+                                    using (Stream stream = File.OpenRead(sDir))
                                     {
-                                        iThreadTimeOutCounter++;
+                                        IReader reader = ReaderFactory.Open(stream, new ReaderOptions { LeaveStreamOpen = true });
 
-                                        if (CancelRequested)
+                                        bool bOneDocReadinDocx = false;
+                                        string sContOfOneDocReadinDocx = string.Empty;
+                                        int iThreadTimeOutCounter = 0;
+                                        while (reader.MoveToNextEntry())
                                         {
-                                            break;
-                                        }
+                                            iThreadTimeOutCounter++;
 
-                                        try
-                                        {
-                                            if (reader.Entry.Key.ToLower().EndsWith(".docx"))
+                                            if (CancelRequested)
                                             {
-                                                String sDOCX = sTempFolder + @"temp\" + @"d.DOCX";
+                                                break;
+                                            }
 
-                                                if (File.Exists(sDOCX))
-                                                    File.Delete(sDOCX);
-
-                                                reader.WriteEntryToFile(sDOCX, new ExtractionOptions { Overwrite = true });
-
-                                                if (File.Exists(sDOCX))
+                                            try
+                                            {
+                                                if (reader.Entry.Key.ToLower().EndsWith(".docx"))
                                                 {
-                                                    bOneDocReadinDocx = true;
-                                                    Byte[] btax = File.ReadAllBytes(sDOCX);
-                                                    sContOfOneDocReadinDocx = Encoding.UTF8.GetString(btax);
-                                                    sContOfOneDocReadinDocx = sContOfOneDocReadinDocx.Replace("1.docx", "");
+                                                    String sDOCX = sTempFolder + @"temp\" + @"d.DOCX";
+
+                                                    if (File.Exists(sDOCX))
+                                                        File.Delete(sDOCX);
+
+                                                    reader.WriteEntryToFile(sDOCX, new ExtractionOptions { Overwrite = true });
+
+                                                    if (File.Exists(sDOCX))
+                                                    {
+                                                        bOneDocReadinDocx = true;
+                                                        Byte[] btax = File.ReadAllBytes(sDOCX);
+                                                        sContOfOneDocReadinDocx = Encoding.UTF8.GetString(btax);
+                                                        sContOfOneDocReadinDocx = sContOfOneDocReadinDocx.Replace("1.docx", "");
+                                                    }
+                                                    continue;
                                                 }
-                                                continue;
                                             }
-                                        }
-                                        catch
-                                        {
-                                        }
-
-                                        try
-                                        {
-
-                                            String FullPath = reader.Entry.Key;
-                                            if (bOneDocReadinDocx)
+                                            catch
                                             {
-                                                bOneDocReadinDocx = false;
-                                                FullPath = sContOfOneDocReadinDocx;
                                             }
 
-                                            if (reader.Entry.IsDirectory)
-                                                AfterSplit(FullPath, tnParent1, -1);
-                                            else
-                                                if (FullPath.EndsWith(".RAR", StringComparison.OrdinalIgnoreCase))
+                                            try
+                                            {
+
+                                                String FullPath = reader.Entry.Key;
+                                                if (bOneDocReadinDocx)
                                                 {
-                                                    int RARType = -1;
-                                                    String RARPath = String.Empty;
-                                                    String sTempFileName = String.Empty;
+                                                    bOneDocReadinDocx = false;
+                                                    FullPath = sContOfOneDocReadinDocx;
+                                                }
 
-                                                    try
+                                                if (reader.Entry.IsDirectory)
+                                                    AfterSplit(FullPath, tnParent1, -1);
+                                                else
+                                                    if (FullPath.EndsWith(".RAR", StringComparison.OrdinalIgnoreCase))
                                                     {
-                                                        sTempFileName = sTempFolder + @"btg" + @"m.RAR";
-                                                        if (File.Exists(sTempFileName))
-                                                            File.Delete(sTempFileName);
-                                                    }
-                                                    catch
-                                                    {
-                                                        sTempFileName = sTempFolder + @"btg" + iThreadTimeOutCounter.ToString() + @"m.RAR";
+                                                        int RARType = -1;
+                                                        String RARPath = String.Empty;
+                                                        String sTempFileName = String.Empty;
 
-                                                        if (File.Exists(sTempFileName))
-                                                            File.Delete(sTempFileName);
-                                                    }
-                                                    try
-                                                    {
-                                                        if (sTempFileName.Length > 0)
+                                                        try
                                                         {
-                                                            reader.WriteEntryToFile(sTempFileName, new ExtractionOptions { Overwrite = true });
-                                                            RARType = ReadFileHeader(sTempFileName, ref RARPath);
-                                                            if (RARType == 8)
+                                                            sTempFileName = sTempFolder + @"btg" + @"m.RAR";
+                                                            if (File.Exists(sTempFileName))
+                                                                File.Delete(sTempFileName);
+                                                        }
+                                                        catch
+                                                        {
+                                                            sTempFileName = sTempFolder + @"btg" + iThreadTimeOutCounter.ToString() + @"m.RAR";
+
+                                                            if (File.Exists(sTempFileName))
+                                                                File.Delete(sTempFileName);
+                                                        }
+                                                        try
+                                                        {
+                                                            if (sTempFileName.Length > 0)
                                                             {
-                                                                if (RARPath[0] == '/')
-                                                                    RARPath = RARPath.Remove(0, 1);
-                                                                int LastIndexOfBackSlashForward = RARPath.LastIndexOf('/');
-                                                                if (LastIndexOfBackSlashForward != -1)
-                                                                    RARPath = RARPath.Substring(0, LastIndexOfBackSlashForward);
+                                                                reader.WriteEntryToFile(sTempFileName, new ExtractionOptions { Overwrite = true });
+                                                                RARType = ReadFileHeader(sTempFileName, ref RARPath);
+                                                                if (RARType == 8)
+                                                                {
+                                                                    if (RARPath[0] == '/')
+                                                                        RARPath = RARPath.Remove(0, 1);
+                                                                    int LastIndexOfBackSlashForward = RARPath.LastIndexOf('/');
+                                                                    if (LastIndexOfBackSlashForward != -1)
+                                                                        RARPath = RARPath.Substring(0, LastIndexOfBackSlashForward);
+                                                                }
                                                             }
                                                         }
-                                                    }
-                                                    catch
-                                                    {
-                                                    }
+                                                        catch
+                                                        {
+                                                        }
 
-                                                    int LastIndexOfBackSlash = FullPath.LastIndexOf('/');
-                                                    if (LastIndexOfBackSlash != -1)
-                                                    {
-                                                        FullPath = FullPath.Substring(0, LastIndexOfBackSlash);
-
-                                                        LastIndexOfBackSlash = FullPath.LastIndexOf('!');
+                                                        int LastIndexOfBackSlash = FullPath.LastIndexOf('/');
                                                         if (LastIndexOfBackSlash != -1)
+                                                        {
                                                             FullPath = FullPath.Substring(0, LastIndexOfBackSlash);
 
-                                                        if (RARPath.Length > 0)
-                                                            FullPath = RARPath;
+                                                            LastIndexOfBackSlash = FullPath.LastIndexOf('!');
+                                                            if (LastIndexOfBackSlash != -1)
+                                                                FullPath = FullPath.Substring(0, LastIndexOfBackSlash);
 
-                                                        AfterSplit(FullPath, tnParent1, RARType);
+                                                            if (RARPath.Length > 0)
+                                                                FullPath = RARPath;
+
+                                                            AfterSplit(FullPath, tnParent1, RARType);
+
+                                                        }
 
                                                     }
+                                            }
+                                            catch
+                                            {
+                                            }
 
-                                                }
                                         }
-                                        catch
-                                        {
-                                        }
-
                                     }
+                                }
+                                catch
+                                {
                                 }
                             }
                         }

@@ -54,7 +54,7 @@ namespace GridPainting
 
                 // Vertical separators are spaced 96 pixels apart starting at x = 85; the compact
                 // grid draws only the first three.
-                Pen p = new Pen(new SolidBrush(Color.DimGray), 1.0f);
+                Pen p = Pens.DimGray;
 
                 g.DrawLine(p, 85, 15, 85, 60);
                 g.DrawLine(p, 181, 15, 181, 60);
@@ -82,7 +82,7 @@ namespace GridPainting
                 Graphics g = e.Graphics;
                 RectangleF r = e.Graphics.ClipBounds;
 
-                Pen p = new Pen(new SolidBrush(Color.DimGray), 1.0f);
+                Pen p = Pens.DimGray;
 
                 g.DrawLine(p, 85, 15, 85, 60);
                 g.DrawLine(p, 181, 15, 181, 60);

@@ -109,6 +109,31 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
+        public void Foftable_ADocxEntryGivesTheNextEntryItsPath()
+        {
+            OpenArchives(Mail.Archive(folder, "box.zip", new Dictionary<string, string>
+            {
+                { "Inbox/", null },
+                { "path.docx", "Renamed/1.docx" },
+                { "Sent/", null },
+            }));
+
+            Assert.Equal(new[] { "Inbox", "Renamed" }, Texts(Root.Nodes[0].Nodes));
+        }
+
+        [Fact]
+        public void Foftable_AFileThatIsNoArchiveStillEndsTheLoad()
+        {
+            string broken = Path.Combine(folder, "broken.zip");
+            File.WriteAllText(broken, "not an archive");
+
+            OpenArchives(broken);
+
+            Assert.Equal(new[] { "broken.zip" }, Texts(Root.Nodes));
+            Assert.False(Private.Get<GroupBox>(wizard, "optionsGroup").Visible);
+        }
+
+        [Fact]
         public void UrlToHtml_ListsTheRarArchivesOfAFolder()
         {
             string scanned = Path.Combine(folder, "scan");
@@ -146,6 +171,21 @@ namespace QuadeRio.Tests
             Assert.Equal(new[] { "Hello Bob", "Second mail" }, Subjects());
             Assert.Equal("2", Grid.Rows[1].Cells["No"].Value);
             Assert.Equal("2 Messages", Private.Get<TextBox>(wizard, "inputBox").Text);
+        }
+
+        [Fact]
+        public void SelectingAFolderNamedLikeAMessage_ListsItsMessages()
+        {
+            OpenArchives(Mail.Archive(folder, "box.zip", new Dictionary<string, string>
+            {
+                { "Saved.eml/", null },
+                { "Saved.eml/kept.eml", Mail.Message("Kept mail", "a@example.com", "b@example.com", null, "Body", null) },
+            }));
+
+            Select(Root.Nodes[0].Nodes[0]);
+
+            Assert.Equal(new[] { "Att", "No", "Subject" }, Grid.Columns.Cast<DataGridViewColumn>().Select(c => c.Name).ToArray());
+            Assert.Equal(new[] { "Kept mail" }, Subjects());
         }
 
         [Fact]
@@ -242,6 +282,9 @@ namespace QuadeRio.Tests
             Ui.Pump(() => !loader.IsAlive);
 
             Assert.Equal(new[] { "Sent item" }, Subjects());
+
+            wizard.treeViewLeftMenu.SelectedNode = null;
+            Assert.Single(Ui.Run(() => Private.Call(wizard, "btnUrlTabulation_Click", null, EventArgs.Empty)));
         }
 
         [Fact]
