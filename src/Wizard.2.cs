@@ -223,12 +223,12 @@ namespace QuadeRio
                                                         try
                                                         {
                                                             // This looks for a quoted name= parameter in the
-                                                            // whole segment on every pass. The result,
-                                                            // sD6TNAMETextFile, is not used when the item is
-                                                            // written.
+                                                            // whole segment on every pass; a segment without one
+                                                            // leaves it empty. The result, sD6TNAMETextFile, is
+                                                            // not used when the item is written.
                                                             string[] arrayP32_TITLE_segments = System.Text.RegularExpressions.Regex.Split(sPTagsTextFileSegment, @"name=");
                                                             string sP32_TITLETextFile = string.Empty;
-                                                            if (arrayP32_TITLE_segments.Length > 0)
+                                                            if (arrayP32_TITLE_segments.Length > 1)
                                                             {
                                                                 sP32_TITLETextFile = arrayP32_TITLE_segments[1];
                                                                 arrayP32_TITLE_segments = System.Text.RegularExpressions.Regex.Split(sP32_TITLETextFile, @"; ");
@@ -564,19 +564,13 @@ namespace QuadeRio
                                                             string scontent = @"BEGIN:VCALENDAR" + "\r\n";
                                                             scontent += "VERSION:2.0" + "\r\n";
                                                             scontent += "BEGIN:VTIMEZONE" + "\r\n";
-                                                            scontent += "BEGIN:VEVENT" + "\r\n";
-                                                            scontent += "BEGIN:VALARM" + "\r\n";
-                                                            scontent += "END:VALARM" + "\r\n";
-                                                            scontent += "END:VEVENT" + "\r\n";
                                                             scontent += "END:VTIMEZONE" + "\r\n";
+                                                            scontent += "BEGIN:VEVENT" + "\r\n";
                                                             for (int z = 0; z < sfn.Count; z++)
                                                             {
-                                                                // A verbatim string adds a literal
-                                                                // backslash-r-backslash-n here, not a line break,
-                                                                // and "\\" in verbatim form is two backslashes.
-                                                                scontent += @"\r\n";
-                                                                scontent += sfn[z];
-                                                                scontent += @"\\";
+                                                                // Each collected entry is written as its own
+                                                                // CATEGORIES line.
+                                                                scontent += @"CATEGORIES:";
                                                                 scontent += sfn[z];
                                                                 scontent += "\r\n";
                                                             }
@@ -585,7 +579,7 @@ namespace QuadeRio
                                                             // instead of writing an empty property.
                                                             if (sstart.Length > 0)
                                                             {
-                                                                scontent += @"DTEND:";
+                                                                scontent += @"DTSTART:";
                                                                 scontent += sstart;
                                                                 scontent += "\r\n";
                                                             }
@@ -621,7 +615,7 @@ namespace QuadeRio
                                                                     if (iy != -1) sp = sp.Remove(0, iy);
                                                                     send = spd + sp;
                                                                 }
-                                                                scontent += @"DTSTART:";
+                                                                scontent += @"DTEND:";
                                                                 scontent += send;
                                                                 scontent += "\r\n";
                                                             }
@@ -658,6 +652,7 @@ namespace QuadeRio
                                                             if (srrule.Length > 0)
                                                             {
                                                                 scontent += @"RRULE:";
+                                                                scontent += srrule;
                                                                 scontent += "\r\n";
                                                             }
                                                             if (sstatus.Length > 0)
@@ -679,12 +674,12 @@ namespace QuadeRio
                                                                 }
                                                                 if (sattendeename.Length > 0)
                                                                 {
-                                                                    scontent += @";DTSTAMP=";
+                                                                    scontent += @";CN=";
                                                                     scontent += sattendeename;
                                                                 }
                                                                 if (sattendeemail.Length > 0)
                                                                 {
-                                                                    scontent += @";CHARSET=";
+                                                                    scontent += @";EMAIL=";
                                                                     scontent += sattendeemail;
                                                                 }
                                                                 if (sclass.Length > 0)
@@ -704,36 +699,22 @@ namespace QuadeRio
                                                                 }
                                                                 scontent += "\r\n";
                                                             }
+                                                            scontent += "BEGIN:VALARM" + "\r\n";
+                                                            scontent += "END:VALARM" + "\r\n";
                                                             scontent += "END:VEVENT" + "\r\n";
                                                             scontent += "END:VCALENDAR" + "\r\n";
                                                             // This check is always true here, because the outer
                                                             // branch only runs for -1.
                                                             if (iItemNo == -1)
                                                             {
-                                                                // These Write(string, object) calls use the format
-                                                                // overload. The extra argument is never placed
-                                                                // because the strings contain no {0}, so only the
-                                                                // literal text is written.
-                                                                writer.Write("BEGIN:VCALENDAR", (object)43);
-                                                                writer.Write("\r\n", (object)2);
-                                                                writer.Write("VERSION:", (object)9);
-                                                                if (ssummary.Length > 0) writer.Write(ssummary);
-                                                                writer.Write("\r\n", (object)2);
-                                                                string sb = "BEGIN:VCARD";
-                                                                writer.Write(sb, (object)sb.Length);
-                                                                writer.Write("\r\n", (object)2);
-                                                                sb = "VERSION:3.0";
-                                                                writer.Write(sb, (object)sb.Length);
-                                                                char cq = '"';
-                                                                writer.Write(cq.ToString(), (object)1);
-                                                                writer.Write("34:02", (object)5);
-                                                                writer.Write(cq.ToString(), (object)1);
-                                                                writer.Write("\r\n", (object)2);
-                                                                writer.Write("\r\n", (object)2);
                                                                 // Each item is written as its own calendar block,
                                                                 // one after another in the same file, in the order
                                                                 // of the archive entries.
                                                                 writer.Write(scontent);
+                                                                // This Write(string, object) call uses the format
+                                                                // overload. The extra argument is never placed
+                                                                // because the string contains no {0}, so only the
+                                                                // line break is written.
                                                                 writer.Write("\r\n", (object)2);
                                                             }
                                                         }
@@ -754,14 +735,14 @@ namespace QuadeRio
                                 }
                             }
                         }
-                        // The writer is closed only on this path. If an exception is thrown before
-                        // this line, the outer catch skips it and the file handle stays open until
-                        // the writer is finalized.
+                        // The writer is closed here, or by the catch below when an exception is
+                        // thrown before this line.
                         writer.Close();
                     }
                 }
                 catch
                 {
+                    if (writer != null) writer.Close();
                 }
             }
             catch

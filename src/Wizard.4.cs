@@ -82,13 +82,13 @@ namespace QuadeRio
                                 {
                                     string str_3 = string.Empty;
                                     string strSub = substrings[0];
-                                    // More than one ">" inside the subject splits it into several
-                                    // pieces. In that case the last quote is checked on the final
-                                    // piece.
+                                    // A ">" inside the subject splits it into several pieces before
+                                    // the closing ">". In that case the last quote is checked on the
+                                    // piece before the closing one.
                                     int numberOfSplits = substrings.Length - 1;
 
                                     if (numberOfSplits > 1)
-                                        str_3 = substrings[numberOfSplits];
+                                        str_3 = substrings[numberOfSplits - 1];
                                     else
                                         str_3 = substrings[0];
 
@@ -106,12 +106,13 @@ namespace QuadeRio
                                             else
                                             {
                                                 string str_temp = string.Empty;
-                                                // This loop rejoins the pieces into the quoted
-                                                // subject. The first piece is rebuilt without its
-                                                // opening quote.
+                                                // This loop rejoins the pieces, with the ">" between
+                                                // them, into the quoted subject. The first piece is
+                                                // rebuilt without its opening quote.
                                                 for (int i = 0; i < numberOfSplits; i++)
                                                 {
-
+                                                    if (i > 0)
+                                                        str_temp += ">";
                                                     str_temp += substrings[i];
 
                                                     if (i == 0)
@@ -207,7 +208,7 @@ namespace QuadeRio
 
 
                                     substrings = System.Text.RegularExpressions.Regex.Split(richdata, strString);
-                                    if (substrings.Length > 0)
+                                    if (substrings.Length > 1)
                                     {
                                         str_1 = substrings[1];
                                         substrings = System.Text.RegularExpressions.Regex.Split(str_1, "#");
@@ -261,7 +262,7 @@ namespace QuadeRio
                                             strString = "<WI D=\"0036\">";
 
                                         substrings = System.Text.RegularExpressions.Regex.Split(richdata, strString);
-                                        if (substrings.Length > 0)
+                                        if (substrings.Length > 1)
                                         {
                                             str_1 = substrings[1];
                                             substrings = System.Text.RegularExpressions.Regex.Split(str_1, "#");
@@ -304,7 +305,7 @@ namespace QuadeRio
 
                                     string strThisString = "<PV P=\"0029002F\">";
                                     substrings = System.Text.RegularExpressions.Regex.Split(richdata, strThisString);
-                                    if (substrings.Length > 0)
+                                    if (substrings.Length > 1)
                                     {
                                         bool bBody = false;
                                         bool bSubject = false;
@@ -374,12 +375,12 @@ namespace QuadeRio
 
 
                                                 // The body is taken from the first piece that starts
-                                                // with "<PV D=\"" and is not already filled. Because
-                                                // it comes first, this branch runs before the
-                                                // subject, date and status checks, and continue
-                                                // skips them for that piece.
+                                                // with "<PV D=\"", holds the body's type marker and is
+                                                // not already filled. Because it comes first, this
+                                                // branch runs before the subject, date and status
+                                                // checks, and continue skips them for that piece.
                                                 if (substrings[entry].IndexOf("<PV D=\"", 0) == 0)
-                                                    if (substrings[entry].IndexOf("\" T=\"0006001F\" L=\"", 0) != 0)
+                                                    if (substrings[entry].IndexOf("\" T=\"0006001F\" L=\"", 0) != -1)
                                                         if (bBody == false)
                                                         {
                                                             string str3 = substrings[entry].Replace("<PV D=\"", "");

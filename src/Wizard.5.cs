@@ -153,9 +153,34 @@ namespace QuadeRio
 								{
 									var contact_object = new ContactsClass();
 									itemCount++;
-									var contact = Aspose.Email.Outlook.MapiContact.FromVCard(itemFile, System.Text.Encoding.UTF8);
-									var fullName = contact.NameInfo.DisplayName;
-									var company = contact.ProfessionalInfo.CompanyName;
+									Aspose.Email.Outlook.MapiContact contact;
+									try
+									{
+										contact = Aspose.Email.Outlook.MapiContact.FromVCard(itemFile, System.Text.Encoding.UTF8);
+									}
+									catch
+									{
+										// A card that does not parse is skipped, and the next one is
+										// still read.
+										continue;
+									}
+									var fullName = string.Empty;
+									var company = string.Empty;
+									try
+									{
+										fullName = contact.NameInfo.DisplayName;
+									}
+									catch
+									{
+									}
+
+									try
+									{
+										company = contact.ProfessionalInfo.CompanyName;
+									}
+									catch
+									{
+									}
 									var emails = string.Empty;
 									var email1Address = string.Empty;
 									var email2Address = string.Empty;
@@ -531,6 +556,7 @@ namespace QuadeRio
 							var messageSender = string.Empty;
 							var messageFolder = string.Empty;
 							var collectAttachments = false;
+							var taskItemCount = 0;
 							var incomingMailServerFilePath = string.Empty;
 							var headerFolder = string.Empty;
 							var headerResult = -1;
@@ -720,6 +746,7 @@ namespace QuadeRio
 													}
 
 													collectAttachments = true;
+													taskItemCount = itemCount;
 												}
 												else if (taskResult == 15)
 												{
@@ -728,10 +755,9 @@ namespace QuadeRio
 													this.cancelRequested = true;
 													if (this.mapiTasks.Count > 0)
 													{
-														// The task is looked up by the count before it is
-														// incremented. The task at position n therefore
-														// appears as row n + 1.
-														var rawTask = this.mapiTasks[itemCount];
+														// The task is the one ImportTasks has just added, the
+														// last in the list.
+														var rawTask = this.mapiTasks[this.mapiTasks.Count - 1];
 														itemCount++;
 														var calendarObject = new CalendarClass();
 														calendarObject.SenderName = rawTask.Subject;
@@ -779,11 +805,10 @@ namespace QuadeRio
 														// The folder value from the task is cleared once an
 														// attachment has been written.
 														messageFolder = string.Empty;
-														var messageFile = tempFolder + GridPainting.StringTable.Get(10154) + itemCount.ToString() + GridPainting.StringTable.Get(10091);
+														var messageFile = tempFolder + GridPainting.StringTable.Get(10154) + taskItemCount.ToString() + GridPainting.StringTable.Get(10091);
 														// Only the first attachment creates the message file
-														// and its grid row. Later attachments for the same
-														// item count are appended to that file and add no
-														// row.
+														// and its grid row. Later attachments of the same
+														// task are appended to that file and add no row.
 														if (System.IO.File.Exists(messageFile))
 														{
 															var mm = Aspose.Email.Mail.MailMessage.Load(messageFile);

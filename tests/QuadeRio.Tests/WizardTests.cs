@@ -134,6 +134,19 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
+        public void Foftable_ANestedHeaderPlacesItsFolderByItsQuotedSubject()
+        {
+            OpenArchives(Mail.Archive(folder, "box.zip", new Dictionary<string, string>
+            {
+                { "Inbox/", null },
+                { "Inbox/nested.rar", "<subject>#8>\r\nSubject hex:#\"/Mail>Old/Sub/item\">\r\n" },
+            }));
+
+            Assert.Equal(new[] { "Inbox", "Mail>Old" }, Texts(Root.Nodes[0].Nodes));
+            Assert.Equal(new[] { "Sub" }, Texts(Root.Nodes[0].Nodes[1].Nodes));
+        }
+
+        [Fact]
         public void UrlToHtml_ListsTheRarArchivesOfAFolder()
         {
             string scanned = Path.Combine(folder, "scan");
@@ -171,6 +184,32 @@ namespace QuadeRio.Tests
             Assert.Equal(new[] { "Hello Bob", "Second mail" }, Subjects());
             Assert.Equal("2", Grid.Rows[1].Cells["No"].Value);
             Assert.Equal("2 Messages", Private.Get<TextBox>(wizard, "inputBox").Text);
+        }
+
+        /// <summary>
+        /// An activity item (its name ends in the stand-in's number for the item extension).
+        /// </summary>
+        static string Activity(string subject, string start, string due, bool propertyBlock)
+        {
+            return "<Summary>#IPM.Activity>\r\n" + (subject == null ? "" : "<WI D=\"0036\">#\"" + subject + "\">\r\n")
+                + "<WI D=\"0041\">#8>" + start + "\r\n<WI D=\"0042\">#8>" + due + "\r\n" + (propertyBlock ? "<PV P=\"0029002F\">#end\r\n" : "");
+        }
+
+        [Fact]
+        public void SelectingAFolder_ListsItsActivitiesAfterItsMails()
+        {
+            OpenArchives(Mail.Archive(folder, "box.zip", new Dictionary<string, string>
+            {
+                { "Inbox/", null },
+                { "Inbox/mail.eml", Mail.Message("Hello Bob", "alice@example.com", "bob@example.com", null, "Body", null) },
+                { "Inbox/call10143", Activity("Call Bob", "20240115", "20240116", true) },
+                { "Inbox/visit10143", Activity("Visit Ann", "2024/1/5", "2024/1/9", false) },
+                { "Inbox/note10143", Activity(null, "20240117", "20240118", true) },
+            }));
+
+            Select(Root.Nodes[0].Nodes[0]);
+
+            Assert.Equal(new[] { "1", "2", "3", "4" }, Grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["No"].Value).ToArray());
         }
 
         [Fact]
