@@ -81,6 +81,7 @@ namespace QuadeRio
 		    try
 			{
                 PersonalStorage pstFile = null;
+                string failedFiles = string.Empty, pstNames = string.Empty;
                 if(combineCheckBox.Checked==false)
 				{
                     // When unchecked, a single PST is created up front, and each mailbox becomes a
@@ -92,8 +93,8 @@ namespace QuadeRio
                 int mboxFilesCount = 0;
 				while(mboxFilesCount < srcMboxFiles.Count)
 				{
-					// Errors for one file are swallowed so the rest of the batch still runs. That
-					// file's items may be partly written or missing.
+					// Errors for one file are recorded so the rest of the batch still runs and the
+					// summary names the file. That file's items may be partly written or missing.
 					try
 					{
                         string srcMboxFileName = string.Empty;
@@ -109,10 +110,9 @@ namespace QuadeRio
                         if(lastFileIndex != -1)
                         {
                             srcMboxFileName = srcMboxFiles[mboxFilesCount].ToString().Substring(lastFileIndex + 1);
-                            // Removes the last four characters as the extension, so
-                            // C:\mail\Inbox.mbx gives Inbox. A path with no backslash leaves the
-                            // name empty.
-                            srcMboxFileName = srcMboxFileName.Substring(0, srcMboxFileName.Length-4);
+                            // Removes the extension, so C:\mail\Inbox.mbx gives Inbox. A path with
+                            // no backslash leaves the name empty.
+                            srcMboxFileName = Path.GetFileNameWithoutExtension(srcMboxFileName);
                         }
 
                         // Aspose.Email.Outlook.Pst.FolderInfo
@@ -150,6 +150,7 @@ namespace QuadeRio
                             string pstFileName = saveDialog.FileName + "_" + srcMboxFileName;
 
                             pstFile = PersonalStorage.Create(psttName1.Trim(), FileFormatVersion.Unicode);
+                            pstNames += (pstNames.Length > 0 ? ", " : "") + psttName1.Trim();
                             pstFile.Store.ChangeDisplayName(pstFileName);
                             filterInfo = pstFile.RootFolder;
 
@@ -172,6 +173,7 @@ namespace QuadeRio
                         ReadFolderStructure(0, filterInfo,  "", srcMboxFiles[mboxFilesCount].ToString(), "");                        
                     } catch
 					{
+						failedFiles += "\n" + srcMboxFiles[mboxFilesCount].ToString();
 					}
 					mboxFilesCount++;
 				}
@@ -183,14 +185,16 @@ namespace QuadeRio
 				string msg;
 				if(cancelRequested == true)
 					msg = "Conversion Stopped at user request. \n\n";		
+				else if(failedFiles.Length > 0)
+					msg = "Conversion Completed with errors. These mailboxes could not be converted:" + failedFiles + "\n\n";
 				else
 					msg = "Conversion Completed Successfully. \n\n";
 
+                // With one PST per mailbox, the message names each PST that was created.
                 string pstPath = outputFolderBox.Text.Trim();
                 if(combineCheckBox.Checked == true)
                 {
-                    pstPath = pstPath.Substring(0, pstPath.Length - 4);
-                    pstPath = pstPath + ".pst";
+                    pstPath = pstNames;
                 }                    
 
 				

@@ -64,7 +64,7 @@ namespace QuadeRio
 
                                         parts = System.Text.RegularExpressions.Regex.Split(sVCardObject, separator);
 
-                                        if (parts.Length > 0)
+                                        if (parts.Length > 1)
                                         {
                                             body = parts[1];
                                             parts = System.Text.RegularExpressions.Regex.Split(body, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9703));
@@ -119,7 +119,7 @@ namespace QuadeRio
 
                                         parts = System.Text.RegularExpressions.Regex.Split(sVCardObject, dateFormat);
 
-                                        if (parts.Length > 0)
+                                        if (parts.Length > 1)
                                         {
                                             body = parts[1];
                                             parts = System.Text.RegularExpressions.Regex.Split(body, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9703));
@@ -166,7 +166,7 @@ namespace QuadeRio
                                     // works only on the text after it.
                                     parts = System.Text.RegularExpressions.Regex.Split(sVCardObject, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9843));
 
-                                    if (parts.Length > 0)
+                                    if (parts.Length > 1)
                                     {
                                         // Each flag makes the first matching line win, so later
                                         // duplicates of the same key are ignored.
@@ -592,10 +592,11 @@ namespace QuadeRio
                                     string messageBodyFictive = parts[0];
                                     // serCount is the number of closing-separator matches found
                                     // after the value's start. More than one means the closing
-                                    // separator also appeared inside the quoted value.
+                                    // separator also appeared inside the quoted value, whose last
+                                    // piece is then the one before the closing separator.
                                     int serCount = parts.Length - 1;
 
-                                    if (serCount > 1)  campaign2Receivers = parts[serCount];
+                                    if (serCount > 1)  campaign2Receivers = parts[serCount - 1];
                                     else campaign2Receivers = parts[0];
 
                                     // Unquoting happens only when the first piece starts with a
@@ -611,12 +612,14 @@ namespace QuadeRio
                                             {
                                                 string createProvider = string.Empty;
 
-                                                // Pieces 0 to serCount-1 are joined without the
+                                                // Pieces 0 to serCount-1 are joined with the
                                                 // separators that split them. The first piece enters
-                                                // without its leading quote, and one trailing
-                                                // character is removed afterwards.
+                                                // without its leading quote, and the closing quote is
+                                                // removed afterwards.
                                                 for(int index = 0; index < serCount; index++)
                                                 {
+                                                    if (index > 0)
+                                                        createProvider += GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9706);
                                                     createProvider += parts[index];
 
                                                     if (index == 0)

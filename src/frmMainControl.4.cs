@@ -59,6 +59,7 @@ namespace QuadeRio
 				// Saved before any dialog is shown, so it does not depend on how the user closes
 				// them.
 				StoreTempDataToRegistry();
+				EnableButtons();
 
 				// The dialog is modal, so Explorer and the viewer open only after it is dismissed.
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
@@ -89,6 +90,7 @@ namespace QuadeRio
 				// Any exception from the loop lands here. The remaining sources are skipped, and
 				// no summary, registry save or Explorer window follows.
 				System.Windows.Forms.DialogResult opResult = System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 		/// <summary>
@@ -120,6 +122,7 @@ namespace QuadeRio
 				strDisplayMessage += "\n" + "Conversion output is written in folder: " + outputFolderBox.Text.Trim();
 				string copyDestPath = outputFolderBox.Text;
 				StoreTempDataToRegistry();
+				EnableButtons();
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
 				if (blDemo == true)
 				{
@@ -141,6 +144,7 @@ namespace QuadeRio
 			catch(Exception ex)
 			{
 				System.Windows.Forms.DialogResult opResult = System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 		private void ExtractMailboxesMode5()
@@ -176,6 +180,7 @@ namespace QuadeRio
 
 				string copyDestPath = outputFolderBox.Text;
 				StoreTempDataToRegistry();
+				EnableButtons();
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
 				if (blDemo == true)
 				{
@@ -197,6 +202,7 @@ namespace QuadeRio
 			catch(Exception ex)
 			{
 				System.Windows.Forms.DialogResult opResult = System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 		private void ExtractMailboxesMode6()
@@ -234,6 +240,7 @@ namespace QuadeRio
 
 				string copyDestPath = outputFolderBox.Text;
 				StoreTempDataToRegistry();
+				EnableButtons();
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
 				if (blDemo == true)
 				{
@@ -252,6 +259,7 @@ namespace QuadeRio
 			catch(Exception ex)
 			{
 				System.Windows.Forms.DialogResult opResult = System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 
@@ -322,6 +330,7 @@ namespace QuadeRio
 
 				string copyDestPath = outputFolderBox.Text;
 				StoreTempDataToRegistry();
+				EnableButtons();
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
 				if (blDemo == true)
 				{
@@ -343,6 +352,7 @@ namespace QuadeRio
 			catch (Exception ex)
 			{
 				System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 
@@ -406,6 +416,7 @@ namespace QuadeRio
 
 				string copyDestPath = outputFolderBox.Text;
 				StoreTempDataToRegistry();
+				EnableButtons();
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
 				if (blDemo == true)
 				{
@@ -425,6 +436,7 @@ namespace QuadeRio
 			catch (Exception ex)
 			{
 				System.Windows.Forms.DialogResult opResult = System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 
@@ -462,6 +474,7 @@ namespace QuadeRio
 				strDisplayMessage += "\n" + "Conversion output is written in folder: " + outputFolderBox.Text.Trim();
 				string copyDestPath = outputFolderBox.Text;
 				StoreTempDataToRegistry();
+				EnableButtons();
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
 				if (blDemo == true)
 				{
@@ -482,6 +495,7 @@ namespace QuadeRio
 			catch(Exception ex)
 			{
 				System.Windows.Forms.DialogResult opResult = System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 		/// <summary>
@@ -519,6 +533,7 @@ namespace QuadeRio
 
 				string copyDestPath = outputFolderBox.Text;
 				StoreTempDataToRegistry();
+				EnableButtons();
 				System.Windows.Forms.DialogResult opResult = TopMostMessageBox.Show(strDisplayMessage, strMessageBoxCaption);
 				if (blDemo == true)
 				{
@@ -540,6 +555,7 @@ namespace QuadeRio
 			catch (Exception ex)
 			{
 				System.Windows.Forms.DialogResult opResult = System.Windows.Forms.MessageBox.Show(ex.Message);
+				EnableButtons();
 			}
 		}
 	}

@@ -66,7 +66,7 @@ namespace QuadeRio
             this.outputFolderBox.ReadOnly = true;
             this.outputFolderBox.Size = new Size(0x18f, 0x17);
             this.outputFolderBox.TabIndex = 12;
-            this.saveDialog.Filter = "XML File|*.mzb|Compressed XML File|*.zip,*.7z";
+            this.saveDialog.Filter = "XML File|*.mzb|Compressed XML File|*.zip;*.7z";
             this.saveDialog.FileOk += new CancelEventHandler(this.buildzmt_FileOk);
             this.sourceRadioButton.Location = new Point(0, 0);
             this.sourceRadioButton.Name = "rbCloningDisabled";

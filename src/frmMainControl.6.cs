@@ -50,6 +50,8 @@ namespace QuadeRio
                 }
                 else
                 {
+                    // A new run starts uncancelled, also after an aborted one.
+                    cancelRequested = false;
                     // One progress step per source file, for example 12 selected files give a
                     // maximum of 12.
                     progressBar.Maximum = this.srcMboxFiles.Count;
@@ -100,7 +102,8 @@ namespace QuadeRio
 
                             // Mode indexes map to worker methods out of numeric order (4 runs
                             // Mode5, 5 runs Mode4). An index with no branch, such as 0, leaves
-                            // worker as the previous thread or null.
+                            // worker null.
+                            worker = null;
                             if (SourceModeIndex == 2 || SourceModeIndex == 3)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesMode2));
                             else if (SourceModeIndex == 1)
@@ -193,9 +196,9 @@ namespace QuadeRio
                 }
                 DateTime currDate = System.DateTime.Now;
 
-                // hh is the 12-hour clock without an AM/PM marker, so 9 AM and 9 PM give the same
-                // stamp, for example 05_03_2024_09_15_00.
-                strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+                // HH is the 24-hour clock, so 9 AM and 9 PM give different stamps, for example
+                // 05_03_2024_09_15_00 and 05_03_2024_21_15_00.
+                strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
                 sDir = folderBrowserDialog.SelectedPath;
                 sDir += "\\" + strCurrDate;
 
@@ -217,7 +220,7 @@ namespace QuadeRio
                 }
                 DateTime currDate = System.DateTime.Now;
 
-                strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+                strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
                 sDir = folderBrowserDialog.SelectedPath;
                 sDir += "\\" + strCurrDate;
 
@@ -230,7 +233,7 @@ namespace QuadeRio
             {
                 strFileName = string.Empty;
                 DateTime currDate = System.DateTime.Now;
-                strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+                strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
 
                 if (srcMboxFiles.Count == 1)
                 {
@@ -241,9 +244,8 @@ namespace QuadeRio
                     if (index != -1)
                     {
                         newName = (srcMboxFiles[0]).ToString().Substring(index + 1);
-                        // Drops the last four characters, assuming a three-letter extension such
-                        // as ".mbx"; a name shorter than four characters throws here.
-                        newName = newName.Substring(0, newName.Length - 4);
+                        // Drops the extension, such as ".mbx".
+                        newName = Path.GetFileNameWithoutExtension(newName);
                         strFileName = strCurrDate + "_" + "Export_" + newName;
                         saveDialog.FileName = strFileName;
                     }
@@ -284,7 +286,7 @@ namespace QuadeRio
         {
             string strCurrDate, strPath;
             DateTime currDate = System.DateTime.Now;
-            strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+            strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
 
             if (combineCheckBox.Checked == false)
             {
@@ -329,7 +331,7 @@ namespace QuadeRio
                 defaultFileTitle = "CRM";
 
                 DateTime currDate = System.DateTime.Now;
-                strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+                strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
                 if (srcMboxFiles.Count == 1)
                 {
                     string newName = string.Empty;
@@ -337,9 +339,8 @@ namespace QuadeRio
                     if (index != -1)
                     {
                         newName = (srcMboxFiles[0]).ToString().Substring(index + 1);
-                        // Like BrowseOutputClick, this assumes a four-character extension and
-                        // throws on shorter names.
-                        newName = newName.Substring(0, newName.Length - 4);
+                        // Like BrowseOutputClick, this drops the extension.
+                        newName = Path.GetFileNameWithoutExtension(newName);
                         strPath = strCurrDate + "_" + "Export_" + newName;
                         saveDialog.FileName = strPath;
                         outputFolderBox.Text = outputFolderBox.Text + "\\" + strPath + "\\";
@@ -378,7 +379,7 @@ namespace QuadeRio
                 else
                     folderModeComboBox.Enabled = true;
                 DateTime currDate = System.DateTime.Now;
-                strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+                strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
                 strPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 strPath += "\\" + strCurrDate;
                 outputFolderBox.Text = strPath;
@@ -409,7 +410,7 @@ namespace QuadeRio
 
             string strCurrDate, strPath;
             DateTime currDate = System.DateTime.Now;
-            strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+            strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
             strPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             strPath += "\\" + strCurrDate;
             outputFolderBox.Text = strPath;
@@ -432,7 +433,7 @@ namespace QuadeRio
 
             string strCurrDate, strPath;
             DateTime currDate = System.DateTime.Now;
-            strCurrDate = currDate.ToString("dd_MM_yyyy_hh_mm_ss");
+            strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
             strPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             strPath += "\\" + strCurrDate;
             outputFolderBox.Text = strPath;

@@ -112,8 +112,9 @@ namespace QuadeRio
         /// </summary>
         private void SetCenteredTitle()
         {
-            // The Graphics object from CreateGraphics is not disposed here. MeasureString depends
-            // on the current Font, so this must run after the font and title text are final.
+            // The Graphics object from CreateGraphics is disposed after its last measure.
+            // MeasureString depends on the current Font, so this must run after the font and
+            // title text are final.
             Graphics grfx = this.CreateGraphics();
             float fltStartingpointAddSpaceOnlyCenterAlign = this.Width / 2;
             //Calculate the size of the complete title
@@ -122,6 +123,7 @@ namespace QuadeRio
             double dblLengthFromCenter = fltStartingpointAddSpaceOnlyCenterAlign - CompleteTextSize.Width / 2;
 
             SizeF StringSize = grfx.MeasureString(StringTable.sMsg(72), this.Font);
+            grfx.Dispose();
             double dblWidthOfTextSize = StringSize.Width;
             string strStartingWithSpaceWithTitleABC = StringTable.sMsg(72);
 

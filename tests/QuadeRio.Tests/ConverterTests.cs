@@ -130,6 +130,22 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
+        public void Pst_NamesTheSourcesThatCouldNotBeRead()
+        {
+            File.WriteAllText(Path.Combine(folder, "broken.zip"), "not an archive");
+            frmMainControl converter = Converter(false, Mail.Archive(folder, "a.zip"), Path.Combine(folder, "broken.zip"));
+            Private.Get<CheckBox>(converter, "combineCheckBox").Checked = false;
+            string store = Path.Combine(folder, "store.pst");
+            Ui.Run(() => Private.Call(converter, "BrowseOutputClick", null, EventArgs.Empty),
+                dialog => Ui.Open(Private.Get<SaveFileDialog>(converter, "saveDialog"), store));
+
+            List<string> messages = Start(converter);
+
+            Assert.StartsWith("Conversion Completed with errors. These mailboxes could not be converted:\n" + folder + "\\broken.zip\n", messages[0]);
+            Assert.Contains("a/Inbox/1.msg", Entries(store));
+        }
+
+        [Fact]
         public void Pst_CombinedGivesEachSourceAStoreOfAFreeName()
         {
             frmMainControl converter = Converter(false, Mail.Archive(folder, "a.zip"), Mail.Archive(folder, "b.zip"));
@@ -295,15 +311,24 @@ namespace QuadeRio.Tests
             Assert.Equal("Are you sure you want to abort the process?", messages[0]);
             Assert.StartsWith("Operation interrupted by user", messages[1]);
             Assert.InRange(Directory.GetFiles(Path.Combine(output, "big.zip", "Inbox")).Length, 1, 399);
+
+            Assert.StartsWith("Operation completed", Start(converter)[0]);
+            Assert.Equal(400, Directory.GetFiles(Path.Combine(output, "big.zip", "Inbox")).Length);
         }
 
         [Fact]
-        public void HeaderItems_AreNotWrittenAsMessages()
+        public void HeaderItems_AreSkippedAndTaskItemsWrittenAsTasks()
         {
+            // The markers are the stand-in string table's numbers; the tasks carry their dates
+            // 16 characters after the date markers and have no entry block.
+            const string dates = "9777............2024/1/5" + "9810............2024/1/9";
             Dictionary<string, string> entries = new Dictionary<string, string>
             {
                 { "Inbox/", null },
                 { "Inbox/header.txt", "9694970397099706" + "97129703Subject9706" + "97279703Start9706" + "97369703End9706" },
+                { "Inbox/short.txt", "Subject: Header\r\n\r\n" + "9694970397099706" + "97129703Subject9706" + "97279703Start9706" },
+                { "Inbox/task.txt", "9694970397499706" + "97129703Plan trip9706" + "9754970309706" + dates },
+                { "Inbox/untitled.txt", "9694970397499706" + "9754970309706" + dates },
                 { "Inbox/mail.eml", Mail.Message("Hello Bob", "alice@example.com", "bob@example.com", null, "Body", null) },
             };
             frmMainControl converter = Converter(false, Mail.Archive(folder, "box.zip", entries));
@@ -312,7 +337,8 @@ namespace QuadeRio.Tests
 
             Start(converter);
 
-            Assert.Equal(new[] { Path.Combine("box.zip", "Inbox", "1.eml") }, Files(output));
+            Assert.Equal(new[] { "1.msg", "2.msg", "3.eml" }.Select(f => Path.Combine("box.zip", "Inbox", f)), Files(output));
+            Assert.Equal("Plan trip", Msg(Path.Combine(output, "box.zip", "Inbox", "1.msg")).Subject);
         }
 
         [Fact]
@@ -327,6 +353,7 @@ namespace QuadeRio.Tests
                 "A limited edition version is now completed. Please buy the full version to proceed further" }, messages);
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\QuadeRio"))
                 Assert.Equal(output, key.GetValue("OutputFolder"));
+            Assert.Equal("Close", Private.Get<Button>(converter, "aboutButton").Text);
         }
     }
 }
