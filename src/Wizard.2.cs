@@ -682,11 +682,6 @@ namespace QuadeRio
                                                                     scontent += @";EMAIL=";
                                                                     scontent += sattendeemail;
                                                                 }
-                                                                if (sclass.Length > 0)
-                                                                {
-                                                                    scontent += @";CN=";
-                                                                    scontent += sclass;
-                                                                }
                                                                 if (sglobaluid.Length > 0)
                                                                 {
                                                                     scontent += @";CUTYPE=";
@@ -698,6 +693,14 @@ namespace QuadeRio
                                                                     scontent += sorganizeremail;
                                                                 }
                                                                 scontent += "\r\n";
+                                                                // The class belongs to the event, not to the
+                                                                // attendee, so it gets its own line.
+                                                                if (sclass.Length > 0)
+                                                                {
+                                                                    scontent += @"CLASS:";
+                                                                    scontent += sclass;
+                                                                    scontent += "\r\n";
+                                                                }
                                                             }
                                                             scontent += "BEGIN:VALARM" + "\r\n";
                                                             scontent += "END:VALARM" + "\r\n";

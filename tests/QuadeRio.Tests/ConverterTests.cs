@@ -57,6 +57,17 @@ namespace QuadeRio.Tests
         }
 
         /// <summary>
+        /// "Scheduled" in format 0: answers the save dialog with a new store in the test folder.
+        /// </summary>
+        string ChooseStore(frmMainControl converter)
+        {
+            string store = Path.Combine(folder, "store.pst");
+            Ui.Run(() => Private.Call(converter, "BrowseOutputClick", null, EventArgs.Empty),
+                dialog => Ui.Open(Private.Get<SaveFileDialog>(converter, "saveDialog"), store));
+            return store;
+        }
+
+        /// <summary>
         /// Presses the start button and waits for the run, answering its message boxes.
         /// </summary>
         static List<string> Start(frmMainControl converter)
@@ -109,9 +120,7 @@ namespace QuadeRio.Tests
         {
             frmMainControl converter = Converter(false, Mail.Archive(folder, "a.zip"), Mail.Archive(folder, "b.zip"));
             Private.Get<CheckBox>(converter, "combineCheckBox").Checked = false;
-            string store = Path.Combine(folder, "store.pst");
-            Ui.Run(() => Private.Call(converter, "BrowseOutputClick", null, EventArgs.Empty),
-                dialog => Ui.Open(Private.Get<SaveFileDialog>(converter, "saveDialog"), store));
+            string store = ChooseStore(converter);
 
             List<string> messages = Start(converter);
 
@@ -135,9 +144,7 @@ namespace QuadeRio.Tests
             File.WriteAllText(Path.Combine(folder, "broken.zip"), "not an archive");
             frmMainControl converter = Converter(false, Mail.Archive(folder, "a.zip"), Path.Combine(folder, "broken.zip"));
             Private.Get<CheckBox>(converter, "combineCheckBox").Checked = false;
-            string store = Path.Combine(folder, "store.pst");
-            Ui.Run(() => Private.Call(converter, "BrowseOutputClick", null, EventArgs.Empty),
-                dialog => Ui.Open(Private.Get<SaveFileDialog>(converter, "saveDialog"), store));
+            string store = ChooseStore(converter);
 
             List<string> messages = Start(converter);
 
@@ -149,10 +156,8 @@ namespace QuadeRio.Tests
         public void Pst_CombinedGivesEachSourceAStoreOfAFreeName()
         {
             frmMainControl converter = Converter(false, Mail.Archive(folder, "a.zip"), Mail.Archive(folder, "b.zip"));
-            string store = Path.Combine(folder, "store.pst");
             File.WriteAllText(Path.Combine(folder, "store_a.pst"), "taken");
-            Ui.Run(() => Private.Call(converter, "BrowseOutputClick", null, EventArgs.Empty),
-                dialog => Ui.Open(Private.Get<SaveFileDialog>(converter, "saveDialog"), store));
+            ChooseStore(converter);
 
             Start(converter);
 
