@@ -208,7 +208,7 @@ namespace QuadeRio
                     contentGrid.Columns.Clear();
 
                     // Each pass removes the first row; with a new row present the last removal
-                    // throws and the outer catch ends the method.
+                    // throws and the outer catch reports it and ends the method.
                     foreach (DataGridViewRow item in contentGrid.Rows)
                     {
                         contentGrid.Rows.RemoveAt(0);
