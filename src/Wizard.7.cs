@@ -135,12 +135,8 @@ namespace QuadeRio
                 {
                     MakeTreeViewMenu(folder, pst, node[nodepos].Nodes, nodepos);
                 }
-                this.currentFolderName = currentfoldername;
             }
-            else
-            {
-                this.currentFolderName = currentfoldername;
-            }
+            this.currentFolderName = currentfoldername;
 
         }
 
