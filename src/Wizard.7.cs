@@ -226,7 +226,7 @@ namespace QuadeRio
 
                     // RefreshView runs on a separate thread after the grid layout is set, so item
                     // loading does not block the form.
-                    actionButton.Visible = true;
+                    maximizeGridButton.Visible = true;
                     loadThread = new System.Threading.Thread(
                     new System.Threading.ThreadStart(RefreshView)
                     );

@@ -61,7 +61,7 @@ namespace QuadeRio
                 treeViewLeftMenu.Invoke(new _FillTree(OnTreeFilled));
                 return;
             }
-            optionsGroup.Visible = false;
+            progressGroup.Visible = false;
             inputBox.Text = string.Empty;
             treeViewLeftMenu.ExpandAll();
         }
@@ -180,7 +180,7 @@ namespace QuadeRio
         private void Wizard_Resize(object sender, EventArgs e)
         {
             if (gridTop > 0)
-                contentGrid.Height = splitContainer.Panel2.Height - gridTop - (gridMaximized ? 0 : sidePanel.Height);
+                contentGrid.Height = splitContainer.Panel2.Height - gridTop - (gridMaximized ? 0 : previewPanel.Height);
         }
 
         #endregion
@@ -198,17 +198,17 @@ namespace QuadeRio
                 progressPictureBox.Visible = false;
                 if (folderBrowseDialog.ShowDialog() == DialogResult.OK)
                 {
-                    optionsGroup.Visible = true;
+                    progressGroup.Visible = true;
                     UseFileDialog = false;
                     RootPath = folderBrowseDialog.SelectedPath;
                     treeViewLeftMenu.Nodes.Clear();
-                    actionButton.Visible = true;
-                    exportWorker.RunWorkerAsync();
+                    maximizeGridButton.Visible = true;
+                    treeWorker.RunWorkerAsync();
                 }
             }
             catch
             {
-                optionsGroup.Visible = false;
+                progressGroup.Visible = false;
             }
         }
 
@@ -256,7 +256,7 @@ namespace QuadeRio
         private void btnMaxRow_Click(object sender, EventArgs e)
         {
             gridMaximized = !gridMaximized;
-            sidePanel.Visible = !gridMaximized;
+            previewPanel.Visible = !gridMaximized;
             Wizard_Resize(sender, e);
         }
 

@@ -74,20 +74,20 @@ namespace QuadeRio
         #region Controls
 
         IContainer components;
-        Button helpButton;
+        Button openArchivesButton;
         OpenFileDialog fileDialog;
         FolderBrowserDialog folderBrowseDialog;
-        Button cancelButton;
-        Panel leftPanel;
-        Button closeButton;
-        Label versionLabel;
-        Button startButton;
+        Button aboutButton;
+        Panel topPanel;
+        Button copyItemButton;
+        Label licenseLabel;
+        Button converterButton;
         SplitContainer splitContainer;
         public TreeView treeViewLeftMenu;
-        Button actionButton;
+        Button maximizeGridButton;
         DataGridView contentGrid;
         TextBox inputBox;
-        Panel sidePanel;
+        Panel previewPanel;
         Label calendarLabel;
         Label contactLabel;
         Label inboxLabel;
@@ -105,15 +105,15 @@ namespace QuadeRio
         ListBox fileList;
         TextBox searchTextBox;
         ImageList treeImages;
-        Button actionButton2;
+        Button refreshButton;
         PictureBox logoPictureBox;
         PictureBox spinnerPictureBox;
         PictureBox progressPictureBox;
-        Button exitButton;
-        GroupBox optionsGroup;
+        Button scanFolderButton;
+        GroupBox progressGroup;
         ProgressBar progressBar;
         Label statusLabel;
-        BackgroundWorker exportWorker;
+        BackgroundWorker treeWorker;
         TextBox progressTextBox;
         FolderBrowserDialog exportFolderDialog;
 
@@ -460,7 +460,7 @@ namespace QuadeRio
         #region Menu Items
 
         /// <summary>
-        /// Opens a mailbox file and starts reading it on exportWorker.
+        /// Opens a mailbox file and starts reading it on treeWorker.
         /// </summary>
         private void OnSelectPstClick(object sender, EventArgs e)
         {
@@ -474,7 +474,7 @@ namespace QuadeRio
                 // Any result other than Cancel is treated as a chosen file.
                 if (result2 != DialogResult.Cancel)
                 {
-                    optionsGroup.Visible = true;
+                    progressGroup.Visible = true;
                     
                     inputBox.Text = "Reading PST File....";
 
@@ -486,17 +486,17 @@ namespace QuadeRio
                     // file are not mixed with the new ones.
                     treeViewLeftMenu.Nodes.Clear();
 
-                    actionButton.Visible = true;
+                    maximizeGridButton.Visible = true;
                     // RunWorkerAsync throws if the worker is still busy with an earlier file. That
                     // exception lands in the catch below, which hides the options again.
-                    exportWorker.RunWorkerAsync();
+                    treeWorker.RunWorkerAsync();
                 }
             }
             catch
             {
                 // A failure anywhere above hides the options group but leaves the other controls
                 // as they were at the point of failure.
-                optionsGroup.Visible = false;
+                progressGroup.Visible = false;
             }
         }
 

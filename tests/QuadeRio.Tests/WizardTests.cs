@@ -37,7 +37,7 @@ namespace QuadeRio.Tests
             return Ui.Run(delegate
             {
                 Private.Call(wizard, "OnSelectPstClick", null, EventArgs.Empty);
-                BackgroundWorker worker = Private.Get<BackgroundWorker>(wizard, "exportWorker");
+                BackgroundWorker worker = Private.Get<BackgroundWorker>(wizard, "treeWorker");
                 Ui.Pump(() => !worker.IsBusy);
             }, dialog => Ui.Open(Private.Get<OpenFileDialog>(wizard, "fileDialog"), archives));
         }
@@ -83,7 +83,7 @@ namespace QuadeRio.Tests
         public void WindowIsCreatedWithItsControls()
         {
             Assert.Equal(new[] { "Url -> Html", "Url -> table", "Join", "Tbl1->folio", "-Folio", "Foftable" },
-                Private.Get<Panel>(wizard, "leftPanel").Controls.OfType<Button>().Select(b => b.Text).ToArray());
+                Private.Get<Panel>(wizard, "topPanel").Controls.OfType<Button>().Select(b => b.Text).ToArray());
             Assert.Equal(21, wizard.treeViewLeftMenu.ImageList.Images.Count);
         }
 
@@ -96,7 +96,7 @@ namespace QuadeRio.Tests
             Assert.Equal(new[] { "box.zip" }, Texts(Root.Nodes));
             Assert.Equal(new[] { "Inbox", "Sent" }, Texts(Root.Nodes[0].Nodes));
             Assert.Equal(new[] { "Sub" }, Texts(Root.Nodes[0].Nodes[0].Nodes));
-            Assert.False(Private.Get<GroupBox>(wizard, "optionsGroup").Visible);
+            Assert.False(Private.Get<GroupBox>(wizard, "progressGroup").Visible);
         }
 
         [Fact]
@@ -130,7 +130,7 @@ namespace QuadeRio.Tests
             OpenArchives(broken);
 
             Assert.Equal(new[] { "broken.zip" }, Texts(Root.Nodes));
-            Assert.False(Private.Get<GroupBox>(wizard, "optionsGroup").Visible);
+            Assert.False(Private.Get<GroupBox>(wizard, "progressGroup").Visible);
         }
 
         [Fact]
@@ -159,7 +159,7 @@ namespace QuadeRio.Tests
             Ui.Run(delegate
             {
                 Private.Call(wizard, "btnUrl2localhtml_Click", null, EventArgs.Empty);
-                BackgroundWorker worker = Private.Get<BackgroundWorker>(wizard, "exportWorker");
+                BackgroundWorker worker = Private.Get<BackgroundWorker>(wizard, "treeWorker");
                 Ui.Pump(() => !worker.IsBusy);
             }, dialog => Ui.Press(dialog, "OK"));
 
@@ -351,12 +351,12 @@ namespace QuadeRio.Tests
             Private.Call(wizard, "btnMaxRow_Click", null, EventArgs.Empty);
             Application.DoEvents();
             Assert.Equal(new[] { top, split.Panel2.Height }, new[] { grid.Top, grid.Bottom });
-            Assert.False(Private.Get<Panel>(wizard, "sidePanel").Visible);
+            Assert.False(Private.Get<Panel>(wizard, "previewPanel").Visible);
 
             Private.Call(wizard, "btnMaxRow_Click", null, EventArgs.Empty);
             Application.DoEvents();
             Assert.Equal(new[] { top, height }, new[] { grid.Top, grid.Height });
-            Assert.True(Private.Get<Panel>(wizard, "sidePanel").Visible);
+            Assert.True(Private.Get<Panel>(wizard, "previewPanel").Visible);
         }
 
         [Fact]
