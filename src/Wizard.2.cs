@@ -32,7 +32,7 @@ namespace QuadeRio
         /// earlier export file and returns. Every failure is swallowed, so the caller gets no
         /// error, and a partial file may be left behind.
         /// </summary>
-        public void CreateCalendarVcfFileNew(int iItemNo)
+        public void CreateCalendarIcsFile(int iItemNo)
         {
             try
             {
@@ -718,7 +718,7 @@ namespace QuadeRio
                                                                 // overload. The extra argument is never placed
                                                                 // because the string contains no {0}, so only the
                                                                 // line break is written.
-                                                                writer.Write("\r\n", (object)2);
+                                                                writer.Write("\r\n", 2);
                                                             }
                                                         }
                                                     }

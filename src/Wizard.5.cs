@@ -21,10 +21,10 @@ namespace QuadeRio
 		{
 			try
 			{
-				// These resets let the method be run again without rows or a cancel flag carried
+				// These resets let the method be run again without rows or a task flag carried
 				// over from the previous import.
 				this.mapiTasks.Clear();
-				cancelRequested = false;
+				folderHasTasks = false;
 				this.iTotalCalendars = 0;
 				var itemCount = 0;
 				var currentFile = string.Empty;
@@ -40,35 +40,35 @@ namespace QuadeRio
                     // fails. In that case ReadAllBytes throws and the outer catch skips this
                     // branch.
                     if (File.Exists(calendarFile)) File.Delete(calendarFile);
-					this.CreateCalendarVcfFileNew(-1);
+					this.CreateCalendarIcsFile(-1);
 				    try
 					{
 						currentFile = calendarFile;
 						if (currentFile.ToLower().EndsWith(GridPainting.StringTable.Get(26468)))
 						{
 							var fileBytes = System.IO.File.ReadAllBytes(currentFile);
-							var crap = System.Text.Encoding.UTF8.GetString(fileBytes);
+							var remainingText = System.Text.Encoding.UTF8.GetString(fileBytes);
 							var keepReading = true;
 							while (keepReading)
 							{
 								try
 								{
-									var startIndex = crap.IndexOf(GridPainting.StringTable.Get(19399), 0);
+									var startIndex = remainingText.IndexOf(GridPainting.StringTable.Get(19399), 0);
 									if (startIndex == -1)
 									{
 										break;
 									}
 
-									var base64EndIndex = crap.IndexOf(GridPainting.StringTable.Get(20131), startIndex);
-									if (base64EndIndex == -1)
+									var endIndex = remainingText.IndexOf(GridPainting.StringTable.Get(20131), startIndex);
+									if (endIndex == -1)
 									{
 										break;
 									}
 
-									var itemText = crap.Substring(startIndex, base64EndIndex - startIndex);
+									var itemText = remainingText.Substring(startIndex, endIndex - startIndex);
 									// The end marker is left at the head of the remaining text.
 									// The loop ends once no further start marker is found.
-									crap = crap.Remove(0, base64EndIndex);
+									remainingText = remainingText.Remove(0, endIndex);
 									var itemFile = System.IO.Path.GetTempPath();
 									// Every item is written to the same temp name and parsed
 									// straight away, so each write replaces the one before.
@@ -126,25 +126,25 @@ namespace QuadeRio
 						currentFile = contactsFile;
 						if (currentFile.ToLower().EndsWith(GridPainting.StringTable.Get(26513)))
 						{
-							var csFile = System.IO.File.ReadAllBytes(currentFile);
-							var crap = System.Text.Encoding.UTF8.GetString(csFile);
+							var contactBytes = System.IO.File.ReadAllBytes(currentFile);
+							var remainingText = System.Text.Encoding.UTF8.GetString(contactBytes);
 							var keepReading = true;
 							while (keepReading)
 							{
-								var startIndex = crap.IndexOf(GridPainting.StringTable.Get(10865), 0);
+								var startIndex = remainingText.IndexOf(GridPainting.StringTable.Get(10865), 0);
 								if (startIndex == -1)
 								{
 									break;
 								}
 
-								var base64EndIndex = crap.IndexOf(GridPainting.StringTable.Get(11384), startIndex);
-								if (base64EndIndex == -1)
+								var endIndex = remainingText.IndexOf(GridPainting.StringTable.Get(11384), startIndex);
+								if (endIndex == -1)
 								{
 									break;
 								}
 
-								var itemText = crap.Substring(startIndex, base64EndIndex - startIndex);
-								crap = crap.Remove(0, base64EndIndex);
+								var itemText = remainingText.Substring(startIndex, endIndex - startIndex);
+								remainingText = remainingText.Remove(0, endIndex);
 								var itemFile = System.IO.Path.GetTempPath();
 								itemFile = itemFile + GridPainting.StringTable.Get(11655) + GridPainting.StringTable.Get(10305);
                                 if (File.Exists(itemFile)) File.Delete(itemFile);
@@ -389,7 +389,7 @@ namespace QuadeRio
 
 									var businessFax = string.Empty;
 									var mobilePhone = string.Empty;
-									var centile = string.Empty;
+									var homeAddress = string.Empty;
 									try
 									{
 										businessFax = contact.ElectronicAddresses.BusinessFax.FaxNumber;
@@ -408,7 +408,7 @@ namespace QuadeRio
 
 									try
 									{
-										centile = contact.PhysicalAddresses.HomeAddress.Address;
+										homeAddress = contact.PhysicalAddresses.HomeAddress.Address;
 									}
 									catch
 									{
@@ -481,9 +481,9 @@ namespace QuadeRio
 										mobilePhone = GridPainting.StringTable.Get(-1);
 									}
 
-									if (centile == null || string.IsNullOrWhiteSpace(centile))
+									if (homeAddress == null || string.IsNullOrWhiteSpace(homeAddress))
 									{
-										centile = GridPainting.StringTable.Get(-1);
+										homeAddress = GridPainting.StringTable.Get(-1);
 									}
 
 									// The serial matches the row number given to AddContactRow.
@@ -502,7 +502,7 @@ namespace QuadeRio
 									
 									contact_object.BusinessFaxNo = businessFax;
 									contact_object.MobilePhoneNo = mobilePhone;
-									contact_object.HomeAddress = centile;
+									contact_object.HomeAddress = homeAddress;
 									AddContactRow(contact_object, itemCount);
 									this.fileNames.Add(currentFile);
 									this.folderIds.Add(itemCount);
@@ -557,7 +557,7 @@ namespace QuadeRio
 							var messageFolder = string.Empty;
 							var collectAttachments = false;
 							var taskItemCount = 0;
-							var incomingMailServerFilePath = string.Empty;
+							var taskFileName = string.Empty;
 							var headerFolder = string.Empty;
 							var headerResult = -1;
 							while (reader.MoveToNextEntry())
@@ -644,8 +644,8 @@ namespace QuadeRio
 												if (slashIndex != -1)
 												{
 													fileName = entryPath.Substring(slashIndex + 1, entryPath.Length - slashIndex - 1);
-													incomingMailServerFilePath = fileName;
-													incomingMailServerFilePath = incomingMailServerFilePath.Replace(GridPainting.StringTable.Get(10143), "");
+													taskFileName = fileName;
+													taskFileName = taskFileName.Replace(GridPainting.StringTable.Get(10143), "");
 												}
 
 												// The task copy is named by the current item count,
@@ -701,9 +701,9 @@ namespace QuadeRio
 											// takes the folder read from that file's header. Both
 											// values are then cleared so only that one entry is
 											// redirected.
-											if (entryName == incomingMailServerFilePath && headerFolder.Length > 0)
+											if (entryName == taskFileName && headerFolder.Length > 0)
 											{
-												incomingMailServerFilePath = string.Empty;
+												taskFileName = string.Empty;
 												entryPath = headerFolder + GridPainting.StringTable.Get(10169) + entryName;
 												entryFolder = headerFolder;
 												headerFolder = string.Empty;
@@ -750,9 +750,9 @@ namespace QuadeRio
 												}
 												else if (taskResult == 15)
 												{
-													// Result 15 sets the cancel flag, so the loop stops
-													// at its next check after this row is added.
-													this.cancelRequested = true;
+													// Result 15 marks the folder as holding tasks, so the
+													// preview shows the rows' tasks.
+													this.folderHasTasks = true;
 													if (this.mapiTasks.Count > 0)
 													{
 														// The task is the one ImportTasks has just added, the
@@ -840,16 +840,16 @@ namespace QuadeRio
 																// file is created, so every message keeps a single
 																// row.
 																itemCount++;
-																var rawMessage = message.Subject;
-																if (rawMessage == string.Empty)
+																var subject = message.Subject;
+																if (subject == string.Empty)
 																{
-																	rawMessage = GridPainting.StringTable.Get(-1);
+																	subject = GridPainting.StringTable.Get(-1);
 																}
 																
 																var inBoxClass = new InBoxClass() {
 																	Att = attachmentMark,
 																	Serial = itemCount.ToString(),
-																	Subject = rawMessage
+																	Subject = subject
 																};
 																AddInboxRow(inBoxClass, itemCount);
 																this.fileNames.Add(messageFile);

@@ -19,7 +19,7 @@ namespace QuadeRio
                 MapiTask task = null;
                 bool hasPhoto = false;
 
-                if (cancelRequested)
+                if (folderHasTasks)
                 {
                     task = mapiTasks[index];
                 }
@@ -110,7 +110,7 @@ namespace QuadeRio
                     tmpMsg = tmpMsg + StringTable.GetString(11695) + StringTable.GetString(11710);
                     if (System.IO.File.Exists(tmpMsg)) System.IO.File.Delete(tmpMsg);
                     MapiContact contact = Aspose.Email.Outlook.MapiContact.FromVCard(tempFile);
-                    contact.Save(tmpMsg, (Aspose.Email.Outlook.ContactSaveFormat)2);
+                    contact.Save(tmpMsg, Aspose.Email.Outlook.ContactSaveFormat.Msg);
                     mail = Aspose.Email.Mail.MailMessage.Load(tmpMsg);
                     msg = Aspose.Email.Outlook.MapiMessage.FromMailMessage(mail, Aspose.Email.Outlook.MapiConversionOptions.UnicodeFormat);
                 }
@@ -128,8 +128,8 @@ namespace QuadeRio
                         if (calendar != null)
                         {
                             int row = entries.Add(calendar.Subject);
-                            calendarLabel.Text = calendar.Subject;
-                            clear(ref calendarLabel);
+                            subjectLabel.Text = calendar.Subject;
+                            clear(ref subjectLabel);
                         }
                     }
                     else if (task != null)
@@ -137,15 +137,15 @@ namespace QuadeRio
                         if (task != null)
                         {
                             int row = entries.Add(task.Subject);
-                            calendarLabel.Text = task.Subject;
-                            clear(ref calendarLabel);
+                            subjectLabel.Text = task.Subject;
+                            clear(ref subjectLabel);
                         }
                     }
                     else
                     {
                         int row = entries.Add(msg.Subject);
-                        calendarLabel.Text = msg.Subject;
-                        clear(ref calendarLabel);
+                        subjectLabel.Text = msg.Subject;
+                        clear(ref subjectLabel);
                     }
                 }
                 catch { }
@@ -153,8 +153,8 @@ namespace QuadeRio
                 {
                     if (!inputPath.ToLower().EndsWith(StringTable.GetString(410)) && selectedImageIndex != 2 && task == null)
                     {
-                        inboxLabel.Text = msg.DisplayTo;
-                        clear(ref inboxLabel);
+                        toLabel.Text = msg.DisplayTo;
+                        clear(ref toLabel);
                     }
                 }
                 catch { }
@@ -162,8 +162,8 @@ namespace QuadeRio
                 {
                     if (!inputPath.ToLower().EndsWith(StringTable.GetString(410)) && selectedImageIndex != 2 && task == null)
                     {
-                        taskLabel.Text = msg.SenderEmailAddress;
-                        clear(ref taskLabel);
+                        fromLabel.Text = msg.SenderEmailAddress;
+                        clear(ref fromLabel);
                     }
                 }
                 catch { }
@@ -172,8 +172,8 @@ namespace QuadeRio
                 {
                     if (!inputPath.ToLower().EndsWith(StringTable.GetString(410)) && selectedImageIndex != 2 && task == null)
                     {
-                        contactLabel.Text = msg.DisplayCc;
-                        clear(ref contactLabel);
+                        ccLabel.Text = msg.DisplayCc;
+                        clear(ref ccLabel);
                     }
                 }
                 catch { }

@@ -17,7 +17,7 @@ namespace QuadeRio
         /// Signature of the tree-adding callback, marshalled to the UI thread through
         /// treeViewLeftMenu.Invoke. The two ints are the image and selected-image indexes.
         /// </summary>
-        public delegate void Add(TreeNode treeNodes, string strSource, int iImage, int yImage);
+        public delegate void AddTreeNodeHandler(TreeNode treeNodes, string strSource, int iImage, int yImage);
 
         /// <summary>
         /// Adds every .rar file directly in sDir under tr, lists its inner folders, then recurses
@@ -85,10 +85,10 @@ namespace QuadeRio
                         if (nLastIndexOfBackSlash != -1)
                             filter = sDir2.ToString().Substring(nLastIndexOfBackSlash + 1);
 
-                        // Add1 runs on the UI thread and stores the node it creates in
+                        // AddTreeNode runs on the UI thread and stores the node it creates in
                         // LastTreeNode, which is read right after. Invoke is synchronous, so the
                         // value is ready when it returns.
-                        object oSender = treeViewLeftMenu.Invoke(new Add(Add1), new object[] { tr, filter, 19, 20 });
+                        treeViewLeftMenu.Invoke(new AddTreeNodeHandler(AddTreeNode), new object[] { tr, filter, 19, 20 });
 
                         TreeNode tnParent = LastTreeNode;
 
@@ -302,7 +302,7 @@ namespace QuadeRio
                         }
                         if (bFoundAllRar)
                         {
-                            object oSender = treeViewLeftMenu.Invoke(new Add(Add1), new object[] { tr, filter, 6, 6 });
+                            treeViewLeftMenu.Invoke(new AddTreeNodeHandler(AddTreeNode), new object[] { tr, filter, 6, 6 });
 
                             TreeNode tnParentForThisSubFolders = LastTreeNode;
 
@@ -358,7 +358,7 @@ namespace QuadeRio
                     FileCount = 0;
 
                     // A null parent makes this a root node showing RootPath.
-                    object oSender = treeViewLeftMenu.Invoke(new Add(Add1), new object[] { null, RootPath, 0, 0 });
+                    treeViewLeftMenu.Invoke(new AddTreeNodeHandler(AddTreeNode), new object[] { null, RootPath, 0, 0 });
                     TreeNode tr = LastTreeNode;
                     ScanFolder(folderBrowseDialog.SelectedPath, tr);
                     archivePath = folderBrowseDialog.SelectedPath;
@@ -406,7 +406,7 @@ namespace QuadeRio
                             // The root node shows the folder of the first selected file, without a
                             // trailing backslash. All selected files are added under it.
                             RootPath = files[0].ToString().Substring(0, nLastIndexOfBackSlash);
-                            object oSender = treeViewLeftMenu.Invoke(new Add(Add1), new object[] { null, RootPath, 0, 0 });
+                            treeViewLeftMenu.Invoke(new AddTreeNodeHandler(AddTreeNode), new object[] { null, RootPath, 0, 0 });
                             TreeNode tr = LastTreeNode;
 
                             for (int h = 0; h < loopto; h++)
@@ -430,7 +430,7 @@ namespace QuadeRio
 
                                 }
 
-                                object oSender1 = treeViewLeftMenu.Invoke(new Add(Add1), new object[] { tr, filter1, 19, 20 });
+                                treeViewLeftMenu.Invoke(new AddTreeNodeHandler(AddTreeNode), new object[] { tr, filter1, 19, 20 });
 
                                 TreeNode tnParent1 = LastTreeNode;
 

@@ -9,7 +9,7 @@ namespace QuadeRio
     {
         #region Calendar Tags
 
-        // The tag names that CreateCalendarVcfFileNew looks for in an exported calendar item.
+        // The tag names that CreateCalendarIcsFile looks for in an exported calendar item.
         // Nothing in the program sets them, so no tag that needs one is matched.
         string sFilename, sfilename, sdata, sfilelen00, sfilelen01, sDATA, sFILENAME01, sFILENAME, sBase64, sFilelen00;
         string sndPayloadTag, sdnParameter, sAttendeeEmail, sOEmail, sCNName, sACName, sCategories, sCLASS, sLM;

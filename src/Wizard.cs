@@ -28,7 +28,7 @@ namespace QuadeRio
     {
         #region Variables
 
-        bool cancelRequested;
+        bool folderHasTasks;
         int FileCount;
         TreeNode pstRootNode;
         TreeNode LastTreeNode;
@@ -88,10 +88,10 @@ namespace QuadeRio
         DataGridView contentGrid;
         TextBox inputBox;
         Panel previewPanel;
-        Label calendarLabel;
-        Label contactLabel;
-        Label inboxLabel;
-        Label taskLabel;
+        Label subjectLabel;
+        Label ccLabel;
+        Label toLabel;
+        Label fromLabel;
         Label noteLabel;
         Label journalLabel;
         Label folderLabel;
@@ -435,7 +435,7 @@ namespace QuadeRio
         /// Adds a node named and keyed by strSource and keeps it in LastTreeNode so later calls can
         /// attach children to it.
         /// </summary>
-        public void Add1(TreeNode treeNodes, string strSource, int iImage, int yImage)
+        public void AddTreeNode(TreeNode treeNodes, string strSource, int iImage, int yImage)
         {
 
             statusLabel.Text = strSource + " Contents";
@@ -462,7 +462,7 @@ namespace QuadeRio
         /// <summary>
         /// Opens a mailbox file and starts reading it on treeWorker.
         /// </summary>
-        private void OnSelectPstClick(object sender, EventArgs e)
+        private void OnOpenArchivesClick(object sender, EventArgs e)
         {
             try
             {

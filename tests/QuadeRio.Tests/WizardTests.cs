@@ -36,7 +36,7 @@ namespace QuadeRio.Tests
         {
             return Ui.Run(delegate
             {
-                Private.Call(wizard, "OnSelectPstClick", null, EventArgs.Empty);
+                Private.Call(wizard, "OnOpenArchivesClick", null, EventArgs.Empty);
                 BackgroundWorker worker = Private.Get<BackgroundWorker>(wizard, "treeWorker");
                 Ui.Pump(() => !worker.IsBusy);
             }, dialog => Ui.Open(Private.Get<OpenFileDialog>(wizard, "fileDialog"), archives));
@@ -233,16 +233,16 @@ namespace QuadeRio.Tests
             OpenArchives(Mail.Archive(folder, "box.zip"));
             Select(Root.Nodes[0].Nodes[0]);
 
-            Assert.Equal("Hello Bob", Label("calendarLabel"));
-            Assert.Equal("Bob", Label("inboxLabel"));
-            Assert.Equal("alice@example.com", Label("taskLabel"));
-            Assert.Equal("Carol", Label("contactLabel"));
+            Assert.Equal("Hello Bob", Label("subjectLabel"));
+            Assert.Equal("Bob", Label("toLabel"));
+            Assert.Equal("alice@example.com", Label("fromLabel"));
+            Assert.Equal("Carol", Label("ccLabel"));
             Assert.Equal(new[] { "notes.txt" }, Attachments());
 
             Private.Call(wizard, "HandleGridCellClick", Grid, new DataGridViewCellEventArgs(2, 1));
 
-            Assert.Equal("Second mail", Label("calendarLabel"));
-            Assert.Equal("dave@example.com", Label("taskLabel"));
+            Assert.Equal("Second mail", Label("subjectLabel"));
+            Assert.Equal("dave@example.com", Label("fromLabel"));
             Assert.Empty(Attachments());
         }
 
@@ -255,9 +255,9 @@ namespace QuadeRio.Tests
             Select(Root.Nodes[0].Nodes[1]);
 
             Assert.Equal(new[] { "Sent item" }, Subjects());
-            Assert.Equal("Sent item", Label("calendarLabel"));
+            Assert.Equal("Sent item", Label("subjectLabel"));
             Private.Call(wizard, "HandleGridCellClick", Grid, new DataGridViewCellEventArgs(2, 0));
-            Assert.Equal("Sent item", Label("calendarLabel"));
+            Assert.Equal("Sent item", Label("subjectLabel"));
         }
 
         [Fact]
