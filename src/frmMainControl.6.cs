@@ -24,7 +24,7 @@ namespace QuadeRio
             {
                 // The button caption doubles as the running-state flag, so it must be set to
                 // "Running" before the worker starts and reset when the worker finishes.
-                if (aboutButton.Text == "Running")
+                if (startButton.Text == "Running")
                 {
                     // The worker is held while the confirmation box is up so that no progress is
                     // made between the question and the answer.
@@ -69,7 +69,7 @@ namespace QuadeRio
                     {
                         // Folder output always runs ExtractMailboxesMode2, whatever mode index is
                         // selected.
-                        if (outputFolderRadio.Checked || subfolderRadio.Checked)
+                        if (copyRadio.Checked || cloneRadio.Checked)
                         {
                             if (!Directory.Exists(outputFolderBox.Text))
                             {
@@ -81,13 +81,13 @@ namespace QuadeRio
 
                             if (worker != null)
                             {
-                                aboutButton.Text = "Running";
-                                cancelButton.Enabled = false;
-                                firstOptionRadioButton.Enabled = false;
-                                outputFolderRadio.Enabled = false;
-                                subfolderRadio.Enabled = false;
-                                folderModeComboBox.Enabled = false;
-                                fileNameFormatComboBox.Enabled = false;
+                                startButton.Text = "Running";
+                                browseOutputButton.Enabled = false;
+                                fullArchiveRadio.Enabled = false;
+                                copyRadio.Enabled = false;
+                                cloneRadio.Enabled = false;
+                                nameLayoutComboBox.Enabled = false;
+                                formatComboBox.Enabled = false;
                             }
 
                             worker.Start();
@@ -123,13 +123,13 @@ namespace QuadeRio
 
                             if (worker != null)
                             {
-                                aboutButton.Text = "Running";
-                                cancelButton.Enabled = false;
-                                firstOptionRadioButton.Enabled = false;
-                                outputFolderRadio.Enabled = false;
-                                subfolderRadio.Enabled = false;
-                                folderModeComboBox.Enabled = false;
-                                fileNameFormatComboBox.Enabled = false;
+                                startButton.Text = "Running";
+                                browseOutputButton.Enabled = false;
+                                fullArchiveRadio.Enabled = false;
+                                copyRadio.Enabled = false;
+                                cloneRadio.Enabled = false;
+                                nameLayoutComboBox.Enabled = false;
+                                formatComboBox.Enabled = false;
                             }
 
                             // If no branch matched and worker is null this throws, and the catch
@@ -144,12 +144,12 @@ namespace QuadeRio
 
                             if (worker != null)
                             {
-                                aboutButton.Text = "Running";
-                                firstOptionRadioButton.Enabled = false;
-                                outputFolderRadio.Enabled = false;
-                                subfolderRadio.Enabled = false;
-                                folderModeComboBox.Enabled = false;
-                                fileNameFormatComboBox.Enabled = false;
+                                startButton.Text = "Running";
+                                fullArchiveRadio.Enabled = false;
+                                copyRadio.Enabled = false;
+                                cloneRadio.Enabled = false;
+                                nameLayoutComboBox.Enabled = false;
+                                formatComboBox.Enabled = false;
                                 combineCheckBox.Enabled = false;
                                 detailCheckBox.Enabled = false;
                                 detailComboBox.Enabled = false;
@@ -185,7 +185,7 @@ namespace QuadeRio
             int index;
             string sDir;
 
-            if (outputFolderRadio.Checked || subfolderRadio.Checked)
+            if (copyRadio.Checked || cloneRadio.Checked)
             {
                 outputFolderBox.Text = string.Empty;
                 folderBrowserDialog.SelectedPath = string.Empty;
@@ -309,21 +309,21 @@ namespace QuadeRio
         /// </summary>
         private void ModeChanged(object sender, EventArgs e)
         {
-            fileNameFormatComboBox.Enabled = true;
-            folderModeComboBox.Enabled = true;
+            formatComboBox.Enabled = true;
+            nameLayoutComboBox.Enabled = true;
 
             categoryComboBox.Visible = false;
 
             outputFolderBox.Text = string.Empty;
             // StartButtonClick reads this index to choose the worker, so it has to match the combo
             // box order.
-            SourceModeIndex = fileNameFormatComboBox.SelectedIndex;
+            SourceModeIndex = formatComboBox.SelectedIndex;
             string strCurrDate, strPath;
             int index;
 
             if (SourceModeIndex == 0)
             {
-                folderModeComboBox.Enabled = false;
+                nameLayoutComboBox.Enabled = false;
                 outputFolderBox.Text = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 saveDialog.InitialDirectory = outputFolderBox.Text;
 
@@ -375,9 +375,9 @@ namespace QuadeRio
                 combineCheckBox.Visible = false;
                 // Mode index 5 has no folder-mode choice.
                 if (SourceModeIndex == 5)
-                    folderModeComboBox.Enabled = false;
+                    nameLayoutComboBox.Enabled = false;
                 else
-                    folderModeComboBox.Enabled = true;
+                    nameLayoutComboBox.Enabled = true;
                 DateTime currDate = System.DateTime.Now;
                 strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
                 strPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
@@ -395,8 +395,8 @@ namespace QuadeRio
         /// </summary>
         private void ShowFormatOptions(object sender, EventArgs e)
         {
-            fileNameFormatComboBox.Enabled = false;
-            folderModeComboBox.Enabled = false;
+            formatComboBox.Enabled = false;
+            nameLayoutComboBox.Enabled = false;
 
             categoryComboBox.Visible = true;
 
@@ -423,8 +423,8 @@ namespace QuadeRio
         /// </summary>
         private void ShowSingleOption(object sender, EventArgs e)
         {
-            fileNameFormatComboBox.Enabled = false;
-            folderModeComboBox.Enabled = false;
+            formatComboBox.Enabled = false;
+            nameLayoutComboBox.Enabled = false;
 
             categoryComboBox.Items.Clear();
             categoryComboBox.Items.Add("As separate RTF files");

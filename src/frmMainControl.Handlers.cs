@@ -35,7 +35,7 @@ namespace QuadeRio
             // The folder's mbox file sits beside the folder's output folder; the "one MBOX file"
             // choice of the Copy view puts every message into one file in the output folder.
             string mboxFile = destPath + ".mbox";
-            if (mode == 2 && FilterIndex == 1 && !subfolderRadio.Checked)
+            if (mode == 2 && FilterIndex == 1 && !cloneRadio.Checked)
             {
                 string output = ReturnValidPath(outputFolderBox.Text.Trim());
                 mboxFile = output + "\\" + output.Substring(output.LastIndexOfAny(new char[] { '\\', '/' }) + 1) + ".mbox";
@@ -127,7 +127,7 @@ namespace QuadeRio
         {
             if (mode == 2)
             {
-                if (subfolderRadio.Checked)
+                if (cloneRadio.Checked)
                     return ".rtf";
                 string[] copyExtensions = { ".mbox", ".mbox", ".eml", ".msg", ".html" };
                 return copyExtensions[FilterIndex];
@@ -185,13 +185,13 @@ namespace QuadeRio
                 Invoke(new ActionDelegate(EnableButtons));
                 return;
             }
-            aboutButton.Text = "Close";
-            cancelButton.Enabled = true;
-            firstOptionRadioButton.Enabled = true;
-            outputFolderRadio.Enabled = true;
-            subfolderRadio.Enabled = true;
-            folderModeComboBox.Enabled = true;
-            fileNameFormatComboBox.Enabled = true;
+            startButton.Text = "Close";
+            browseOutputButton.Enabled = true;
+            fullArchiveRadio.Enabled = true;
+            copyRadio.Enabled = true;
+            cloneRadio.Enabled = true;
+            nameLayoutComboBox.Enabled = true;
+            formatComboBox.Enabled = true;
             combineCheckBox.Enabled = srcMboxFiles.Count > 1;
             detailCheckBox.Enabled = true;
             detailComboBox.Enabled = detailCheckBox.Checked;
@@ -239,7 +239,7 @@ namespace QuadeRio
         /// <summary>
         /// The format list.
         /// </summary>
-        private void nupTransferDays_SelectedIndexChanged(object sender, EventArgs e)
+        private void formatComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
             ModeChanged(sender, e);
         }
@@ -247,12 +247,12 @@ namespace QuadeRio
         /// <summary>
         /// The name layout list.
         /// </summary>
-        private void nupAgeBackup_SelectedIndexChanged(object sender, EventArgs e)
+        private void nameLayoutComboBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            fileNameFormat = folderModeComboBox.SelectedIndex;
+            fileNameFormat = nameLayoutComboBox.SelectedIndex;
         }
 
-        private void pic_Logo_Click(object sender, EventArgs e)
+        private void bottomLogoPictureBox_Click(object sender, EventArgs e)
         {
             try
             {
@@ -263,11 +263,11 @@ namespace QuadeRio
             }
         }
 
-        private void buildzmt_FileOk(object sender, CancelEventArgs e)
+        private void saveDialog_FileOk(object sender, CancelEventArgs e)
         {
         }
 
-        private void dgvLogData_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        private void messageGrid_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
         }
 

@@ -66,23 +66,23 @@ namespace QuadeRio
         private System.Windows.Forms.DataGridView messageGrid;
         private System.Windows.Forms.GroupBox optionsGroupBox;
         private System.Windows.Forms.PictureBox logoPictureBox;
-        private System.Windows.Forms.PictureBox headerPictureBox;
+        private System.Windows.Forms.PictureBox bottomLogoPictureBox;
         private System.Windows.Forms.Button demoButton;
-        private System.Windows.Forms.ComboBox folderModeComboBox;
-        private System.Windows.Forms.ComboBox fileNameFormatComboBox;
+        private System.Windows.Forms.ComboBox nameLayoutComboBox;
+        private System.Windows.Forms.ComboBox formatComboBox;
         private System.Windows.Forms.Label formatLabel;
         private System.Windows.Forms.Label layoutLabel;
-        private System.Windows.Forms.Button aboutButton;
+        private System.Windows.Forms.Button startButton;
         private System.Windows.Forms.Label versionLabel;
         private System.Windows.Forms.PictureBox footerPictureBox;
         private System.Windows.Forms.CheckBox combineCheckBox;
-        private System.Windows.Forms.RadioButton firstOptionRadioButton;
-        private System.Windows.Forms.RadioButton outputFolderRadio;
-        private System.Windows.Forms.RadioButton subfolderRadio;
+        private System.Windows.Forms.RadioButton fullArchiveRadio;
+        private System.Windows.Forms.RadioButton copyRadio;
+        private System.Windows.Forms.RadioButton cloneRadio;
         private System.Windows.Forms.ComboBox categoryComboBox;
         private System.Windows.Forms.ComboBox detailComboBox;
         private System.Windows.Forms.CheckBox detailCheckBox;
-        private System.Windows.Forms.Button cancelButton;
+        private System.Windows.Forms.Button browseOutputButton;
         #endregion
         private List<Aspose.Email.Outlook.MapiTask> mapiTasks = new List<Aspose.Email.Outlook.MapiTask>();
         private string subjectText = string.Empty;
@@ -158,7 +158,7 @@ namespace QuadeRio
 
             SetLanguageForControls();
             // Mono stacks the footer picture over the start button; the button goes back on top.
-            aboutButton.BringToFront();
+            startButton.BringToFront();
         }
 
         private bool ResetControls()
@@ -176,12 +176,12 @@ namespace QuadeRio
             detailComboBox.SelectedIndex = 0;    //Set Default Selected Index
             fileNameFormat = 0;
 
-            folderModeComboBox.SelectedIndex = 0; //Set Default Selected Index
+            nameLayoutComboBox.SelectedIndex = 0; //Set Default Selected Index
 
-            fileNameFormatComboBox.SelectedIndex = 0;    //Set Default Selected Index
+            formatComboBox.SelectedIndex = 0;    //Set Default Selected Index
             SourceModeIndex = 0;
 
-            folderModeComboBox.Enabled = false;   //Disable the Combobox
+            nameLayoutComboBox.Enabled = false;   //Disable the Combobox
             // The output folder starts at the desktop. The proposed subfolder is appended below
             // after saveDialog.InitialDirectory has already been set, so the dialog opens at the
             // desktop itself.
@@ -226,13 +226,13 @@ namespace QuadeRio
                 // whatever item has just shifted down into slot 4. Seven calls leave only the
                 // first four layouts. This expects the designer list to hold at least eleven
                 // items, or a later call throws ArgumentOutOfRangeException.
-                fileNameFormatComboBox.Items.RemoveAt(4);                 //Professional Edition options
-                fileNameFormatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
-                fileNameFormatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
-                fileNameFormatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
-                fileNameFormatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
-                fileNameFormatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
-                fileNameFormatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
+                formatComboBox.Items.RemoveAt(4);                 //Professional Edition options
+                formatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
+                formatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
+                formatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
+                formatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
+                formatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
+                formatComboBox.Items.RemoveAt(4);                 //Removing from the combo list
             }
             // Combining output only makes sense with more than one source file, so the option is
             // enabled and checked only in that case.

@@ -50,7 +50,7 @@ namespace QuadeRio.Tests
         /// </summary>
         string ChooseFormat(frmMainControl converter, int format)
         {
-            Private.Get<ComboBox>(converter, "fileNameFormatComboBox").SelectedIndex = format;
+            Private.Get<ComboBox>(converter, "formatComboBox").SelectedIndex = format;
             string output = Path.Combine(folder, "out");
             Private.Get<TextBox>(converter, "outputFolderBox").Text = output;
             return output;
@@ -219,13 +219,13 @@ namespace QuadeRio.Tests
         [Fact]
         public void FormatList_OffersFormatsFourToTenOnlyToTheProfessionalEdition()
         {
-            Assert.Equal(4, Private.Get<ComboBox>(Converter(false), "fileNameFormatComboBox").Items.Count);
-            Assert.Equal(11, Private.Get<ComboBox>(Converter(true), "fileNameFormatComboBox").Items.Count);
+            Assert.Equal(4, Private.Get<ComboBox>(Converter(false), "formatComboBox").Items.Count);
+            Assert.Equal(11, Private.Get<ComboBox>(Converter(true), "formatComboBox").Items.Count);
         }
 
         [Theory]
-        [InlineData("outputFolderRadio", 1, "out.mbox")]
-        [InlineData("subfolderRadio", 0, "box.zip/Inbox/Hello Bob121513631362024.rtf")]
+        [InlineData("copyRadio", 1, "out.mbox")]
+        [InlineData("cloneRadio", 0, "box.zip/Inbox/Hello Bob121513631362024.rtf")]
         public void CopyAndClone_WriteTheChosenCategory(string radio, int category, string firstFile)
         {
             frmMainControl converter = Converter(false, Mail.Archive(folder, "box.zip"));
@@ -245,7 +245,7 @@ namespace QuadeRio.Tests
         public void Scheduled_CreatesADatedOutputFolder()
         {
             frmMainControl converter = Converter(false, Mail.Archive(folder, "box.zip"));
-            Private.Get<ComboBox>(converter, "fileNameFormatComboBox").SelectedIndex = 1;
+            Private.Get<ComboBox>(converter, "formatComboBox").SelectedIndex = 1;
             FolderBrowserDialog browser = Private.Get<FolderBrowserDialog>(converter, "folderBrowserDialog");
 
             Ui.Run(() => Private.Call(converter, "BrowseOutputClick", null, EventArgs.Empty), dialog =>
@@ -268,7 +268,7 @@ namespace QuadeRio.Tests
         {
             frmMainControl converter = Converter(true, Mail.Archive(folder, "box.zip"));
             string output = ChooseFormat(converter, 1);
-            Private.Get<ComboBox>(converter, "folderModeComboBox").SelectedIndex = layout;
+            Private.Get<ComboBox>(converter, "nameLayoutComboBox").SelectedIndex = layout;
 
             Start(converter);
 
@@ -302,7 +302,7 @@ namespace QuadeRio.Tests
                 entries.Add("Inbox/" + i + ".eml", Mail.Message("Item " + i, "a@example.com", "b@example.com", null, "Body", null));
             frmMainControl converter = Converter(false, Mail.Archive(folder, "big.zip", entries));
             string output = ChooseFormat(converter, 1);
-            Private.Get<ComboBox>(converter, "folderModeComboBox").SelectedIndex = 9;
+            Private.Get<ComboBox>(converter, "nameLayoutComboBox").SelectedIndex = 9;
 
             List<string> messages = Ui.Run(delegate
             {
@@ -338,7 +338,7 @@ namespace QuadeRio.Tests
             };
             frmMainControl converter = Converter(false, Mail.Archive(folder, "box.zip", entries));
             string output = ChooseFormat(converter, 1);
-            Private.Get<ComboBox>(converter, "folderModeComboBox").SelectedIndex = 9;
+            Private.Get<ComboBox>(converter, "nameLayoutComboBox").SelectedIndex = 9;
 
             Start(converter);
 
@@ -358,7 +358,7 @@ namespace QuadeRio.Tests
                 "A limited edition version is now completed. Please buy the full version to proceed further" }, messages);
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\QuadeRio"))
                 Assert.Equal(output, key.GetValue("OutputFolder"));
-            Assert.Equal("Close", Private.Get<Button>(converter, "aboutButton").Text);
+            Assert.Equal("Close", Private.Get<Button>(converter, "startButton").Text);
         }
     }
 }
