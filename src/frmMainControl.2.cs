@@ -116,7 +116,7 @@ namespace QuadeRio
                         }
 
                         // Aspose.Email.Outlook.Pst.FolderInfo
-                        FolderInfo filterInfo = null;
+                        FolderInfo mailboxFolder = null;
                         if(combineCheckBox.Checked == true)
                         {
                             // When checked, each mailbox gets its own PST, so the previous one is
@@ -127,9 +127,9 @@ namespace QuadeRio
                             // Drops the last four characters of the output path and appends the
                             // mailbox name, so C:\out\Backup.pst with mailbox Inbox gives
                             // C:\out\Backup_Inbox.pst.
-                            string psttName1 = outputFolderBox.Text.Substring(0, outputFolderBox.Text.Length - 4);
-                            psttName1 = psttName1 + "_" + srcMboxFileName + ".pst";
-                            if(File.Exists(psttName1))
+                            string pstName = outputFolderBox.Text.Substring(0, outputFolderBox.Text.Length - 4);
+                            pstName = pstName + "_" + srcMboxFileName + ".pst";
+                            if(File.Exists(pstName))
                             {
                                 string baseMboxFileName = srcMboxFileName;
                                 // Tries suffixes _0 to _99 until a name is free. If all hundred
@@ -137,10 +137,10 @@ namespace QuadeRio
                                 // that suffix for the display name below.
                                 for(int fileNamesCount = 0; fileNamesCount < 100; fileNamesCount++)
                                 {
-                                    psttName1 = outputFolderBox.Text.Substring(0, outputFolderBox.Text.Length - 4);
+                                    pstName = outputFolderBox.Text.Substring(0, outputFolderBox.Text.Length - 4);
                                     srcMboxFileName = baseMboxFileName + "_" + fileNamesCount.ToString();
-                                    psttName1 = psttName1 + "_" + srcMboxFileName + ".pst";
-                                    if(File.Exists(psttName1) == false)
+                                    pstName = pstName + "_" + srcMboxFileName + ".pst";
+                                    if(File.Exists(pstName) == false)
                                         break;
 
                                 }
@@ -149,10 +149,10 @@ namespace QuadeRio
 
                             string pstFileName = saveDialog.FileName + "_" + srcMboxFileName;
 
-                            pstFile = PersonalStorage.Create(psttName1.Trim(), FileFormatVersion.Unicode);
-                            pstNames += (pstNames.Length > 0 ? ", " : "") + psttName1.Trim();
+                            pstFile = PersonalStorage.Create(pstName.Trim(), FileFormatVersion.Unicode);
+                            pstNames += (pstNames.Length > 0 ? ", " : "") + pstName.Trim();
                             pstFile.Store.ChangeDisplayName(pstFileName);
-                            filterInfo = pstFile.RootFolder;
+                            mailboxFolder = pstFile.RootFolder;
 
                         } else
                         {
@@ -161,16 +161,16 @@ namespace QuadeRio
                                 // If adding the folder fails, for example when two sources share a
                                 // name, the retry appends the file's index, so a second Inbox
                                 // becomes Inbox_3 when it is the fourth file.
-                                filterInfo = pstFile.RootFolder.AddSubFolder(srcMboxFileName);
+                                mailboxFolder = pstFile.RootFolder.AddSubFolder(srcMboxFileName);
                                 
                             } catch
                             {
                                 srcMboxFileName = srcMboxFileName + "_" + mboxFilesCount.ToString();
-                                filterInfo = pstFile.RootFolder.AddSubFolder(srcMboxFileName);
+                                mailboxFolder = pstFile.RootFolder.AddSubFolder(srcMboxFileName);
                             }
                         }
 
-                        ReadFolderStructure(0, filterInfo,  "", srcMboxFiles[mboxFilesCount].ToString(), "");                        
+                        ReadFolderStructure(0, mailboxFolder,  "", srcMboxFiles[mboxFilesCount].ToString(), "");                        
                     } catch
 					{
 						failedFiles += "\n" + srcMboxFiles[mboxFilesCount].ToString();

@@ -14,20 +14,20 @@ namespace QuadeRio
         /// mapiTasks. It returns 0 when the file is missing or when any step throws. The ref
         /// strings keep the caller's values unless a matching key is found.
         /// </summary>
-        private int LoadTasksFromFile(string sPath, ref string sItemAppointmentDefaultCase,
-            ref string sAppPeriodStartDate, ref string sAppPeriodEndDate)
+        private int LoadTasksFromFile(string sPath, ref string sSubject,
+            ref string sStartDate, ref string sEndDate)
         {
             try
             {
                 if (System.IO.File.Exists(sPath))
                 {
                     byte[] bytes = System.IO.File.ReadAllBytes(sPath);
-                    string sVCardObject = System.Text.Encoding.UTF8.GetString(bytes);
+                    string fileText = System.Text.Encoding.UTF8.GetString(bytes);
 
                     // Regex.Split treats every separator from the string table as a regular
                     // expression pattern, not literal text. Any metacharacters in those entries
                     // therefore act as pattern syntax.
-                    string[] parts = System.Text.RegularExpressions.Regex.Split(sVCardObject, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9694));
+                    string[] parts = System.Text.RegularExpressions.Regex.Split(fileText, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9694));
 
                     if (parts.Length > 0)
                     {
@@ -62,7 +62,7 @@ namespace QuadeRio
                                         else if (i == 1) separator = GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9727);
                                         else if (i == 2) separator = GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9736);
 
-                                        parts = System.Text.RegularExpressions.Regex.Split(sVCardObject, separator);
+                                        parts = System.Text.RegularExpressions.Regex.Split(fileText, separator);
 
                                         if (parts.Length > 1)
                                         {
@@ -91,11 +91,11 @@ namespace QuadeRio
                                                     // Loop index 0 fills the subject, 1 the start date
                                                     // and 2 the end date.
                                                     if (i == 0)
-                                                        sItemAppointmentDefaultCase = resultValue;
+                                                        sSubject = resultValue;
                                                     else if (i == 1)
-                                                        sAppPeriodStartDate = resultValue;
+                                                        sStartDate = resultValue;
                                                     else if (i == 2)
-                                                        sAppPeriodEndDate = resultValue;
+                                                        sEndDate = resultValue;
                                                 }
                                             }
                                         }
@@ -106,18 +106,18 @@ namespace QuadeRio
                                 }
                                 else if (parts[0] == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9749))
                                 {
-                                    string progress = string.Empty;
-                                    string dateFormat = string.Empty;
+                                    string lastUpdateSeconds = string.Empty;
+                                    string key = string.Empty;
 
                                     for (int i = 0; i < 2; i++)
                                     {
                                         // In this branch the first key again supplies the default
                                         // subject. The second key supplies a number that is later
                                         // read as seconds.
-                                        if (i == 0) dateFormat = GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9712);
-                                        else if (i == 1) dateFormat = GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9754);
+                                        if (i == 0) key = GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9712);
+                                        else if (i == 1) key = GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9754);
 
-                                        parts = System.Text.RegularExpressions.Regex.Split(sVCardObject, dateFormat);
+                                        parts = System.Text.RegularExpressions.Regex.Split(fileText, key);
 
                                         if (parts.Length > 1)
                                         {
@@ -139,32 +139,30 @@ namespace QuadeRio
                                                             resultValue = resultValue.Remove(resultValue.Length - 1, 1);
                                                         }
 
-                                                    if (i == 0) sItemAppointmentDefaultCase = resultValue;
-                                                    else if (i == 1) progress = resultValue;
+                                                    if (i == 0) sSubject = resultValue;
+                                                    else if (i == 1) lastUpdateSeconds = resultValue;
                                                 }
                                             }
                                         }
                                     }
 
                                     // Start Day
-                                    int startDateindex = sVCardObject.IndexOf(GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9777), 0);
+                                    int markerIndex = fileText.IndexOf(GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9777), 0);
                                     // This takes the 8 characters that begin 16 characters after
                                     // the marker starts. They are later split 4/2/2 as yyyyMMdd,
                                     // so a marker whose value does not follow that exact layout
                                     // yields a wrong date. If fewer than 8 characters remain,
                                     // Substring throws and the method returns 0.
-                                    if (startDateindex != -1) sAppPeriodStartDate = sVCardObject.Substring(startDateindex + 16, 8);
+                                    if (markerIndex != -1) sStartDate = fileText.Substring(markerIndex + 16, 8);
 
                                     // End Day
-                                    startDateindex = sVCardObject.IndexOf(GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9810), 0);
+                                    markerIndex = fileText.IndexOf(GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9810), 0);
                                     // The same fixed offset and length are used for the end date.
-                                    // The variable name says start, but here it holds the end
-                                    // marker's position.
-                                    if (startDateindex != -1) sAppPeriodEndDate = sVCardObject.Substring(startDateindex + 16, 8);
+                                    if (markerIndex != -1) sEndDate = fileText.Substring(markerIndex + 16, 8);
 
                                     // This isolates the entry block, and the per-line scan below
                                     // works only on the text after it.
-                                    parts = System.Text.RegularExpressions.Regex.Split(sVCardObject, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9843));
+                                    parts = System.Text.RegularExpressions.Regex.Split(fileText, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9843));
 
                                     if (parts.Length > 1)
                                     {
@@ -365,18 +363,18 @@ namespace QuadeRio
                                         // Values from the header keys take priority. Values from
                                         // the line scan are used only when the header value is
                                         // empty.
-                                        string subjectString = sItemAppointmentDefaultCase;
+                                        string subjectString = sSubject;
                                         if (subjectString.Length == 0)
                                             if (resultSubject.Length > 0)
                                                 subjectString = resultSubject;
 
-                                        string dtStartString = sAppPeriodStartDate, dtDueString = sAppPeriodEndDate;
+                                        string dtStartString = sStartDate, dtDueString = sEndDate;
 
-                                        if (sAppPeriodStartDate.Length == 0)
+                                        if (sStartDate.Length == 0)
                                             if (resultDtStart.Length > 0)
                                                 dtStartString = resultDtStart;
 
-                                        if (sAppPeriodEndDate.Length == 0)
+                                        if (sEndDate.Length == 0)
                                             if (resultDtDue.Length > 0)
                                                 dtDueString = resultDtDue;
 
@@ -427,7 +425,7 @@ namespace QuadeRio
                                         DateTime startDt = Convert.ToDateTime(startDateStr);
                                         DateTime endDt = Convert.ToDateTime(dtDueDateStr);
 
-                                        Aspose.Email.Outlook.MapiTask prevPaid4RELease = null;
+                                        Aspose.Email.Outlook.MapiTask task = null;
 
                                         try
                                         {
@@ -443,7 +441,7 @@ namespace QuadeRio
                                             // If construction throws, the task stays null. The
                                             // following property assignments that sit in their own
                                             // try blocks are then skipped.
-                                            prevPaid4RELease = new Aspose.Email.Outlook.MapiTask(subjectString, string.Empty, dtStartDt, dtEndDt);
+                                            task = new Aspose.Email.Outlook.MapiTask(subjectString, string.Empty, dtStartDt, dtEndDt);
                                         }
                                         catch { }
 
@@ -456,12 +454,12 @@ namespace QuadeRio
                                                 // hour:minute:second joined by the same separator
                                                 // used to split lines above.
                                                 DateTime dtmAlarm = Convert.ToDateTime(dtAlarm);
-                                                prevPaid4RELease.ReminderTime = dtmAlarm;
+                                                task.ReminderTime = dtmAlarm;
                                             }
                                             catch { }
                                         }
 
-                                        if (progress.Length > 0)
+                                        if (lastUpdateSeconds.Length > 0)
                                         {
                                             try
                                             {
@@ -471,9 +469,9 @@ namespace QuadeRio
                                                 // Unspecified, and no time zone offset is applied
                                                 // here.
                                                 DateTime baseDateLast = new DateTime(1970, 01, 01);
-                                                double exchangeSeconds = Convert.ToDouble(progress);
-                                                DateTime lastModified = baseDateLast.AddSeconds(exchangeSeconds);
-                                                prevPaid4RELease.LastUpdate = lastModified;
+                                                double seconds = Convert.ToDouble(lastUpdateSeconds);
+                                                DateTime lastModified = baseDateLast.AddSeconds(seconds);
+                                                task.LastUpdate = lastModified;
                                             }
                                             catch { }
                                         }
@@ -484,37 +482,37 @@ namespace QuadeRio
                                                 // PercentComplete accepts only text that converts to
                                                 // Int16. Anything else is ignored and the library
                                                 // default is kept.
-                                                prevPaid4RELease.PercentComplete = Convert.ToInt16(resultProgress);
+                                                task.PercentComplete = Convert.ToInt16(resultProgress);
                                             }
                                             catch { }
 
-                                        if (resultBody.Length > 0) prevPaid4RELease.Body = resultBody;
+                                        if (resultBody.Length > 0) task.Body = resultBody;
 
                                         // A status text that matches none of the five table
                                         // entries leaves the task's default status.
                                         if (resultStatus.Length > 0)
                                         {
-                                            if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9959)) prevPaid4RELease.Status = Aspose.Email.Outlook.MapiTaskStatus.InProgress;
-                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9968)) prevPaid4RELease.Status = Aspose.Email.Outlook.MapiTaskStatus.Complete;
-                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9977)) prevPaid4RELease.Status = Aspose.Email.Outlook.MapiTaskStatus.Waiting;
-                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9992)) prevPaid4RELease.Status = Aspose.Email.Outlook.MapiTaskStatus.NotStarted;
-                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(10001)) prevPaid4RELease.Status = Aspose.Email.Outlook.MapiTaskStatus.Deferred;
+                                            if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9959)) task.Status = Aspose.Email.Outlook.MapiTaskStatus.InProgress;
+                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9968)) task.Status = Aspose.Email.Outlook.MapiTaskStatus.Complete;
+                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9977)) task.Status = Aspose.Email.Outlook.MapiTaskStatus.Waiting;
+                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9992)) task.Status = Aspose.Email.Outlook.MapiTaskStatus.NotStarted;
+                                            else if (resultStatus == GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(10001)) task.Status = Aspose.Email.Outlook.MapiTaskStatus.Deferred;
                                         }
 
                                         // This is the only place the line-scan branch adds a task.
                                         // The list is a form member shared across calls.
-                                        mapiTasks.Add(prevPaid4RELease);
+                                        mapiTasks.Add(task);
                                     }
                                     else
                                     {
                                         // In this branch only the header values are used. Both
                                         // dates must then parse as full date strings in the
                                         // current culture.
-                                        DateTime startDt = Convert.ToDateTime(sAppPeriodStartDate);
-                                        DateTime endDt = Convert.ToDateTime(sAppPeriodEndDate);
+                                        DateTime startDt = Convert.ToDateTime(sStartDate);
+                                        DateTime endDt = Convert.ToDateTime(sEndDate);
 
-                                        Aspose.Email.Outlook.MapiTask prevPaid4RELease = new Aspose.Email.Outlook.MapiTask(sItemAppointmentDefaultCase, string.Empty, startDt, endDt);
-                                        mapiTasks.Add(prevPaid4RELease);
+                                        Aspose.Email.Outlook.MapiTask task = new Aspose.Email.Outlook.MapiTask(sSubject, string.Empty, startDt, endDt);
+                                        mapiTasks.Add(task);
                                     }
                                     return 0x0F;
                                 }
@@ -536,7 +534,7 @@ namespace QuadeRio
         /// </summary>
         private int ReadRecordCount(string sPath, ref string sSubject)
         {
-            int folderTypeDecide = 0;
+            int recordCount = 0;
 
             try
             {
@@ -564,7 +562,7 @@ namespace QuadeRio
 
                                 if (parts.Length > 0)
                                 {
-                                    folderTypeDecide = Convert.ToInt32(parts[0]);
+                                    recordCount = Convert.ToInt32(parts[0]);
                                 }
                             }
                         }
@@ -578,8 +576,8 @@ namespace QuadeRio
                         string[] parts = System.Text.RegularExpressions.Regex.Split(objectText, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9727));
                         if (parts.Length > 0)
                         {
-                            string dateFormat = parts[1];
-                            parts = System.Text.RegularExpressions.Regex.Split(dateFormat, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9703));
+                            string afterKey = parts[1];
+                            parts = System.Text.RegularExpressions.Regex.Split(afterKey, GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9703));
 
                             if (parts.Length > 1)
                             {
@@ -588,29 +586,29 @@ namespace QuadeRio
 
                                 if (parts.Length > 0)
                                 {
-                                    string campaign2Receivers = string.Empty;
-                                    string messageBodyFictive = parts[0];
+                                    string lastPiece = string.Empty;
+                                    string subjectValue = parts[0];
                                     // serCount is the number of closing-separator matches found
                                     // after the value's start. More than one means the closing
                                     // separator also appeared inside the quoted value, whose last
                                     // piece is then the one before the closing separator.
                                     int serCount = parts.Length - 1;
 
-                                    if (serCount > 1)  campaign2Receivers = parts[serCount - 1];
-                                    else campaign2Receivers = parts[0];
+                                    if (serCount > 1)  lastPiece = parts[serCount - 1];
+                                    else lastPiece = parts[0];
 
                                     // Unquoting happens only when the first piece starts with a
                                     // quote and the chosen last piece ends with one.
-                                    if (messageBodyFictive[0] == '"')
-                                        if (campaign2Receivers[campaign2Receivers.Length - 1] == '"')
+                                    if (subjectValue[0] == '"')
+                                        if (lastPiece[lastPiece.Length - 1] == '"')
                                             if (serCount == 1)
                                             {
-                                                messageBodyFictive = messageBodyFictive.Remove(0, 1);
-                                                messageBodyFictive = messageBodyFictive.Remove(messageBodyFictive.Length - 1, 1);
+                                                subjectValue = subjectValue.Remove(0, 1);
+                                                subjectValue = subjectValue.Remove(subjectValue.Length - 1, 1);
                                             }
                                             else
                                             {
-                                                string createProvider = string.Empty;
+                                                string joinedValue = string.Empty;
 
                                                 // Pieces 0 to serCount-1 are joined with the
                                                 // separators that split them. The first piece enters
@@ -619,25 +617,25 @@ namespace QuadeRio
                                                 for(int index = 0; index < serCount; index++)
                                                 {
                                                     if (index > 0)
-                                                        createProvider += GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9706);
-                                                    createProvider += parts[index];
+                                                        joinedValue += GridPainting.StringTable.ca66aca5fe5ad8bc6dad8b860ae278f76(9706);
+                                                    joinedValue += parts[index];
 
                                                     if (index == 0)
-                                                        createProvider = messageBodyFictive.Remove(0, 1);
+                                                        joinedValue = subjectValue.Remove(0, 1);
                                                 }
 
-                                                createProvider = createProvider.Remove(createProvider.Length - 1, 1);
-                                                messageBodyFictive = createProvider;
+                                                joinedValue = joinedValue.Remove(joinedValue.Length - 1, 1);
+                                                subjectValue = joinedValue;
                                             }
 
-                                    if(messageBodyFictive.Length > 0)
+                                    if(subjectValue.Length > 0)
                                     {
                                         // One leading and one trailing slash are each trimmed
                                         // once. A value of a single slash becomes empty, and
                                         // sSubject is still set.
-                                        if (messageBodyFictive[0] == '/') messageBodyFictive = messageBodyFictive.Remove(0, 1);
-                                        if (messageBodyFictive[messageBodyFictive.Length - 1] == '/') messageBodyFictive = messageBodyFictive.Remove(messageBodyFictive.Length - 1, 1);
-                                        sSubject = messageBodyFictive;
+                                        if (subjectValue[0] == '/') subjectValue = subjectValue.Remove(0, 1);
+                                        if (subjectValue[subjectValue.Length - 1] == '/') subjectValue = subjectValue.Remove(subjectValue.Length - 1, 1);
+                                        sSubject = subjectValue;
                                     }
                                 }
                             }
@@ -648,7 +646,7 @@ namespace QuadeRio
             }
             catch { }
 
-            return folderTypeDecide;
+            return recordCount;
         }
     }
 }

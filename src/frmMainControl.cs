@@ -116,16 +116,16 @@ namespace QuadeRio
             // MeasureString depends on the current Font, so this must run after the font and
             // title text are final.
             Graphics grfx = this.CreateGraphics();
-            float fltStartingpointAddSpaceOnlyCenterAlign = this.Width / 2;
+            float centerX = this.Width / 2;
             //Calculate the size of the complete title
             SizeF CompleteTextSize = grfx.MeasureString(this.Text.Trim(), this.Font);
             //Calculate the width from center point to position of the title
-            double dblLengthFromCenter = fltStartingpointAddSpaceOnlyCenterAlign - CompleteTextSize.Width / 2;
+            double dblLengthFromCenter = centerX - CompleteTextSize.Width / 2;
 
             SizeF StringSize = grfx.MeasureString(StringTable.sMsg(72), this.Font);
             grfx.Dispose();
             double dblWidthOfTextSize = StringSize.Width;
-            string strStartingWithSpaceWithTitleABC = StringTable.sMsg(72);
+            string paddedTitle = StringTable.sMsg(72);
 
             // The padding string is appended until it reaches the gap between the form centre and
             // the start of a centred title. It starts with one copy, so there is always at least
@@ -133,12 +133,12 @@ namespace QuadeRio
             // gap is 100 and the result is 10 copies.
             for (double i = 0; i + dblWidthOfTextSize < dblLengthFromCenter; i = i + dblWidthOfTextSize)
             {
-                strStartingWithSpaceWithTitleABC = strStartingWithSpaceWithTitleABC + StringTable.sMsg(72);
+                paddedTitle = paddedTitle + StringTable.sMsg(72);
             }
 
             // The title is trimmed before the padding is added, so calling this again re-pads
             // rather than stacking more leading text.
-            this.Text = strStartingWithSpaceWithTitleABC + this.Text.Trim();
+            this.Text = paddedTitle + this.Text.Trim();
         }
 
         protected override void Dispose(bool disposing)
