@@ -30,9 +30,9 @@ namespace QuadeRio
 					// Takes the part after the last backslash as the folder name. For example,
 					// "C:\mail\inbox.mbox" gives "inbox.mbox". With no backslash the name stays
 					// empty and output goes straight into the output folder.
-					int aa = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
-					if (aa != -1)
-						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(aa + 1);
+					int slashIndex = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
+						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(slashIndex + 1);
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					// CreateDirectory succeeds when the folder already exists, so two sources with
 					// the same file name from different folders share one output folder.
@@ -106,9 +106,9 @@ namespace QuadeRio
 						break;
 
 					string finalDestPath = string.Empty;
-					int aa = srcMboxFiles[g].ToString().LastIndexOf('\\');
-					if (aa != -1)
-						finalDestPath = srcMboxFiles[g].ToString().Substring(aa + 1);
+					int slashIndex = srcMboxFiles[g].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
+						finalDestPath = srcMboxFiles[g].ToString().Substring(slashIndex + 1);
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					DirectoryInfo info = Directory.CreateDirectory(destPathLocal);
 					ReadFolderStructure(1, null, destPathLocal, srcMboxFiles[g].ToString(), "");
@@ -158,9 +158,9 @@ namespace QuadeRio
 						break;
 
 					string finalDestPath = string.Empty;
-					int aa = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
-					if (aa != -1)
-						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(aa + 1);
+					int slashIndex = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
+						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(slashIndex + 1);
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					DirectoryInfo info = Directory.CreateDirectory(destPathLocal);
 					ReadFolderStructure(5, null, destPathLocal, srcMboxFiles[intCurrentSrcPath].ToString(), "");
@@ -216,10 +216,10 @@ namespace QuadeRio
 						break;
 
 					string finalDestPath = string.Empty;
-					int aa = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
-					if (aa != -1)
+					int slashIndex = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
 					{
-						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(aa + 1);
+						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(slashIndex + 1);
 					}
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					DirectoryInfo info = Directory.CreateDirectory(destPathLocal);
@@ -303,9 +303,9 @@ namespace QuadeRio
 						break;
 
 					string finalDestPath = string.Empty;
-					int aa = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
-					if (aa != -1)
-						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(aa + 1);
+					int slashIndex = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
+						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(slashIndex + 1);
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					DirectoryInfo info = Directory.CreateDirectory(destPathLocal);
 					ReadFolderStructure(7, null, destPathLocal, srcMboxFiles[intCurrentSrcPath].ToString(), "");
@@ -391,9 +391,9 @@ namespace QuadeRio
 						break;
 
 					string finalDestPath = string.Empty;
-					int aa = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
-					if (aa != -1)
-						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(aa + 1);
+					int slashIndex = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
+						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(slashIndex + 1);
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					DirectoryInfo info = Directory.CreateDirectory(destPathLocal);
 					// Word stays open across all sources, so each source reuses the same session.
@@ -453,10 +453,10 @@ namespace QuadeRio
 						break;
 
 					string finalDestPath = string.Empty;
-					int aa = srcMboxFiles[g].ToString().LastIndexOf('\\');
-					if (aa != -1)
+					int slashIndex = srcMboxFiles[g].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
 					{
-						finalDestPath = srcMboxFiles[g].ToString().Substring(aa + 1);
+						finalDestPath = srcMboxFiles[g].ToString().Substring(slashIndex + 1);
 					}
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					DirectoryInfo info = Directory.CreateDirectory(destPathLocal);
@@ -513,10 +513,10 @@ namespace QuadeRio
 						break;
 					}
 					string finalDestPath = string.Empty;
-					int aa = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
-					if (aa != -1)
+					int slashIndex = srcMboxFiles[intCurrentSrcPath].ToString().LastIndexOf('\\');
+					if (slashIndex != -1)
 					{
-						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(aa + 1);
+						finalDestPath = srcMboxFiles[intCurrentSrcPath].ToString().Substring(slashIndex + 1);
 					}
 					string destPathLocal = outputFolderBox.Text + @"\" + finalDestPath;
 					DirectoryInfo info = Directory.CreateDirectory(destPathLocal);

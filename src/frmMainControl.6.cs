@@ -92,7 +92,7 @@ namespace QuadeRio
 
                             worker.Start();
                         }
-                        else if (defaultFileTitle == "MBOX")
+                        else if (outputKind == "MBOX")
                         {
                             if (!Directory.Exists(outputFolderBox.Text))
                             {
@@ -104,21 +104,21 @@ namespace QuadeRio
                             // Mode5, 5 runs Mode4). An index with no branch, such as 0, leaves
                             // worker null.
                             worker = null;
-                            if (SourceModeIndex == 2 || SourceModeIndex == 3)
+                            if (FormatIndex == 2 || FormatIndex == 3)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesMode2));
-                            else if (SourceModeIndex == 1)
+                            else if (FormatIndex == 1)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesMode1));
-                            else if (SourceModeIndex == 4)
+                            else if (FormatIndex == 4)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesMode5));
-                            else if (SourceModeIndex == 5)
+                            else if (FormatIndex == 5)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesMode4));
-                            else if (SourceModeIndex == 6 || SourceModeIndex == 7)
+                            else if (FormatIndex == 6 || FormatIndex == 7)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesMode3));
-                            else if (SourceModeIndex == 8)
+                            else if (FormatIndex == 8)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesMode6));
-                            else if (SourceModeIndex == 9)
+                            else if (FormatIndex == 9)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesWordMode7));
-                            else if (SourceModeIndex == 10)
+                            else if (FormatIndex == 10)
                                 worker = new Thread(new ThreadStart(this.ExtractMailboxesWordMode8));
 
                             if (worker != null)
@@ -136,7 +136,7 @@ namespace QuadeRio
                             // below shows the exception text instead.
                             worker.Start();
                         }
-                        else if (defaultFileTitle == "CRM")
+                        else if (outputKind == "CRM")
                         {
                             // "CRM" means a single output file was chosen through the save dialog,
                             // so no folder is created here.
@@ -207,9 +207,9 @@ namespace QuadeRio
                 System.IO.Directory.CreateDirectory(sDir);
 
                 outputFolderBox.Text = sDir;
-                defaultFileTitle = "MBOX";
+                outputKind = "MBOX";
             }
-            else if (SourceModeIndex != 0)
+            else if (FormatIndex != 0)
             {
                 outputFolderBox.Text = string.Empty;
                 folderBrowserDialog.SelectedPath = string.Empty;
@@ -227,9 +227,9 @@ namespace QuadeRio
                 System.IO.Directory.CreateDirectory(sDir);
 
                 outputFolderBox.Text = sDir;
-                defaultFileTitle = "MBOX";
+                outputKind = "MBOX";
             }
-            else if (SourceModeIndex == 0)
+            else if (FormatIndex == 0)
             {
                 strFileName = string.Empty;
                 DateTime currDate = System.DateTime.Now;
@@ -273,7 +273,7 @@ namespace QuadeRio
                     }
                     outputFolderBox.Text = saveDialog.FileName;
                     saveDialog.FileName = strFileName;
-                    defaultFileTitle = "CRM";
+                    outputKind = "CRM";
                 }
             }
         }
@@ -317,18 +317,18 @@ namespace QuadeRio
             outputFolderBox.Text = string.Empty;
             // StartButtonClick reads this index to choose the worker, so it has to match the combo
             // box order.
-            SourceModeIndex = formatComboBox.SelectedIndex;
+            FormatIndex = formatComboBox.SelectedIndex;
             string strCurrDate, strPath;
             int index;
 
-            if (SourceModeIndex == 0)
+            if (FormatIndex == 0)
             {
                 nameLayoutComboBox.Enabled = false;
                 outputFolderBox.Text = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 saveDialog.InitialDirectory = outputFolderBox.Text;
 
 
-                defaultFileTitle = "CRM";
+                outputKind = "CRM";
 
                 DateTime currDate = System.DateTime.Now;
                 strCurrDate = currDate.ToString("dd_MM_yyyy_HH_mm_ss");
@@ -374,7 +374,7 @@ namespace QuadeRio
             {
                 combineCheckBox.Visible = false;
                 // Mode index 5 has no folder-mode choice.
-                if (SourceModeIndex == 5)
+                if (FormatIndex == 5)
                     nameLayoutComboBox.Enabled = false;
                 else
                     nameLayoutComboBox.Enabled = true;
@@ -383,7 +383,7 @@ namespace QuadeRio
                 strPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                 strPath += "\\" + strCurrDate;
                 outputFolderBox.Text = strPath;
-                defaultFileTitle = "MBOX";
+                outputKind = "MBOX";
             }
 
 
@@ -414,7 +414,7 @@ namespace QuadeRio
             strPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             strPath += "\\" + strCurrDate;
             outputFolderBox.Text = strPath;
-            defaultFileTitle = "MBOX";
+            outputKind = "MBOX";
 
         }
 
@@ -437,7 +437,7 @@ namespace QuadeRio
             strPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             strPath += "\\" + strCurrDate;
             outputFolderBox.Text = strPath;
-            defaultFileTitle = "MBOX";
+            outputKind = "MBOX";
 
         }
 

@@ -39,7 +39,7 @@ namespace QuadeRio
         private Thread worker;
         private string lastOutputPath;
         private int fileNameFormat = 0;     //Option for Naming the Date Format 
-        private int SourceModeIndex = 0;             //Option for saving mbox file
+        private int FormatIndex = 0;             //Selected output format
         public string strSourceDirectory;    //this is source folder in which we save emails
         #region Form Controls
         private System.ComponentModel.IContainer components;
@@ -88,7 +88,7 @@ namespace QuadeRio
         private string subjectText = string.Empty;
         private string senderText = string.Empty;
         private string dateText = string.Empty;
-        private string defaultFileTitle = string.Empty;
+        private string outputKind = string.Empty;
         public ArrayList srcMboxFiles = new ArrayList();    //Source Mbox Files
         public string GlobalFolderName=string.Empty;
         private ArrayList selectedItems = new ArrayList();
@@ -179,7 +179,7 @@ namespace QuadeRio
             nameLayoutComboBox.SelectedIndex = 0; //Set Default Selected Index
 
             formatComboBox.SelectedIndex = 0;    //Set Default Selected Index
-            SourceModeIndex = 0;
+            FormatIndex = 0;
 
             nameLayoutComboBox.Enabled = false;   //Disable the Combobox
             // The output folder starts at the desktop. The proposed subfolder is appended below
@@ -188,7 +188,7 @@ namespace QuadeRio
             outputFolderBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
             this.saveDialog.InitialDirectory = outputFolderBox.Text;
                             
-            defaultFileTitle = StringTable.sMsg(75);
+            outputKind = StringTable.sMsg(75);
             string currentTime = System.DateTime.Now.ToString(StringTable.sMsg(88));
                        
             // The suggested folder name takes the source file name only when exactly one file is

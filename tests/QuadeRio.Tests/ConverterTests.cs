@@ -257,7 +257,7 @@ namespace QuadeRio.Tests
             string output = Private.Get<TextBox>(converter, "outputFolderBox").Text;
             Assert.Matches("^" + folder + @"\\\d\d_\d\d_\d{4}_\d\d_\d\d_\d\d$", output);
             Assert.True(Directory.Exists(output));
-            Assert.Equal("MBOX", Private.Get<string>(converter, "defaultFileTitle"));
+            Assert.Equal("MBOX", Private.Get<string>(converter, "outputKind"));
             Directory.Delete(output);
         }
 
