@@ -12,7 +12,7 @@ using Xunit;
 namespace QuadeRio.Tests
 {
     /// <summary>
-    /// The converter's jobs, C1 to C8, through its own handlers and worker methods.
+    /// The converter's tasks, through its own handlers and worker methods.
     /// </summary>
     public class ConverterTests : IDisposable
     {

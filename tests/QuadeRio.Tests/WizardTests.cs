@@ -10,7 +10,7 @@ using Xunit;
 namespace QuadeRio.Tests
 {
     /// <summary>
-    /// The main window's jobs, W1 to W10, through its own handlers.
+    /// The main window's tasks, through its own handlers.
     /// </summary>
     public class WizardTests : IDisposable
     {
