@@ -58,7 +58,7 @@ namespace QuadeRio
         {
             if (treeViewLeftMenu.InvokeRequired)
             {
-                treeViewLeftMenu.Invoke(new _FillTree(OnTreeFilled));
+                treeViewLeftMenu.Invoke(new FillTreeHandler(OnTreeFilled));
                 return;
             }
             progressGroup.Visible = false;

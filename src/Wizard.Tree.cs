@@ -319,7 +319,7 @@ namespace QuadeRio
             }
         }
 
-        public delegate void _FillTree();
+        public delegate void FillTreeHandler();
         /// <summary>
         /// Runs on the background worker. It resets the temp folder, then fills the tree either
         /// from the chosen folder or from the dialog's file list.

@@ -73,7 +73,7 @@ namespace QuadeRio
         private System.Windows.Forms.Label formatLabel;
         private System.Windows.Forms.Label layoutLabel;
         private System.Windows.Forms.Button startButton;
-        private System.Windows.Forms.Label versionLabel;
+        private System.Windows.Forms.Label outputFolderLabel;
         private System.Windows.Forms.PictureBox footerPictureBox;
         private System.Windows.Forms.CheckBox combineCheckBox;
         private System.Windows.Forms.RadioButton fullArchiveRadio;
